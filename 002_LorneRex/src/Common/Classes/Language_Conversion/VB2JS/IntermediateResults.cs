@@ -1,0 +1,12 @@
+namespace Common
+{
+    /// <summary>
+    /// Levels of errors during the conversion process.
+    /// </summary>
+    public enum LevelEnum
+    {
+        Error,
+        Warning,
+        Information
+    }
+}

@@ -1,0 +1,50 @@
+using System.Collections;
+
+namespace Common
+{
+	public class ErrorResult
+	{
+		private int transErrorCount;
+		private int transWarningCount;
+		private ArrayList transIssus;
+
+		public int TransErrorCount
+		{
+			get
+			{
+				return transErrorCount;
+			}
+		}
+
+		public int TransWarningCount
+		{
+			get
+			{
+				return transWarningCount;
+			}
+		}
+
+		public ArrayList TransIssues
+		{
+			get
+			{
+				return transIssus;
+			}
+		}
+
+		public ErrorResult()
+		{
+			transWarningCount = 0;
+			transErrorCount = 0;
+			transIssus = new ArrayList();
+		}
+
+
+		public ErrorResult(int errorCount, int warningCount, ArrayList transComments)
+		{
+			transErrorCount = errorCount;
+			transWarningCount = warningCount;
+			transIssus = transComments;
+		}
+	}
+}
