@@ -401,6 +401,15 @@ namespace VBTranslator {
 		}
 
 		protected static void GenerateCounterHistograms(string histFile) {
+			try {
+				using (StreamWriter sw = new StreamWriter(histFile)) {
+					foreach (Counter counter in new Counter[] { errorCounter, warningCounter }) {
+						if (null == counter) { continue; }
+						counter.DumpByCount(sw);
+						counter.DumpByKey(sw);
+					}
+				}
+			} catch (Exception) {}
 		}
 
 		/// <summary>

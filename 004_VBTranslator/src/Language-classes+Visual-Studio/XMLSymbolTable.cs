@@ -78,6 +78,7 @@ namespace VBTranslator
 						string name = inFileInfo.DirectoryName + @"\XMLSymbolTable.histogram";
 						
 						XMLVisitor.GenerateCounterHistograms(name);
+						result.AddTemporaryFile(name);
 					}
 				}
 			}

@@ -42,6 +42,8 @@ namespace VBTranslator
 			All						= 0xFFFFFFFF,
 			BlocksOnly				= WithBlock + Block,
 			TypesOnly				= Class + Enum + Struct + Interface,
+			CodeBlock				= BlocksOnly,
+			Type					= TypesOnly,
 		}
 
 		public enum Visibility

@@ -7,6 +7,8 @@ namespace Common
     {
         Error,
         Warning,
-        Information
+        Information,
+        Info = Information,
+        Message = Information
     }
 }
