@@ -1,0 +1,260 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Text;
+using System.Xml;
+using Common;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.VisualBasic;
+using VBTranslator;
+using Xunit;
+
+namespace VBTranslatorAddin.Tests
+{
+	// VB -> XML (VBToXML) -> symbols (XMLSymbolTable) as VBToCSTranslator.TranslateAllCodeFiles chains them.
+	public class VBToXMLTests
+	{
+		// Writes the VB file as the translator leaves it (Windows-1252) and converts it; returns the result.
+		static IntermediateResult Convert(string dir, string name, string vb)
+		{
+			File.WriteAllText(Path.Combine(dir, name), vb, Encoding.GetEncoding(1252));
+			return VBToXML.Process(new ArrayList { Path.Combine(dir, name) });
+		}
+
+		// The project-level imports, given to the compiler and to XMLSymbolTable as the translator does.
+		static readonly string[] Imports = { "System", "System.Collections" };
+
+		// The project's own build output: the VB source compiled with root namespace Sample.
+		static ProjectAssembly Compile(string dir, string vb)
+		{
+			string name = "Vb" + Guid.NewGuid().ToString("N");
+			string dll = Path.Combine(dir, name + ".dll");
+			string fx = Path.GetDirectoryName(typeof(object).Assembly.Location);
+			VisualBasicCompilation compilation = VisualBasicCompilation.Create(name, new[] { VisualBasicSyntaxTree.ParseText(vb) },
+				new[] { MetadataReference.CreateFromFile(typeof(object).Assembly.Location), MetadataReference.CreateFromFile(Path.Combine(fx, "System.dll")) },
+				new VisualBasicCompilationOptions(OutputKind.DynamicallyLinkedLibrary, rootNamespace: "Sample", embedVbCoreRuntime: true,
+					globalImports: GlobalImport.Parse(Imports)));
+			var emitted = compilation.Emit(dll);
+			Assert.True(emitted.Success, string.Join("\n", emitted.Diagnostics));
+			return new ProjectAssembly(true, false, true, name, null, dll);
+		}
+
+		// VB -> XML -> symbols for one file; returns the symbol-annotated document.
+		static XmlDocument ToSymbols(string vb, out string dir)
+		{
+			dir = CoreTests.TempDir();
+			IntermediateResult xml = Convert(dir, "Code.vb", vb);
+			Assert.Single(xml.GetOutputFilesByStatusOK(true));
+			SymbolTree tree;
+			IntermediateResult symbols = XMLSymbolTable.Process(xml.GetOutputFilesByStatusOK(true),
+				new ProjectAssembly[] { CoreTests.Framework("mscorlib"), CoreTests.Framework("System"), Compile(dir, vb) }, new ArrayList(Imports), "Sample", out tree);
+			XmlDocument doc = new XmlDocument();
+			doc.Load((string)symbols.GetOutputFilesByStatusOK(true)[0]);
+			return doc;
+		}
+
+		static string Text(XmlNode doc, string xpath)
+		{
+			XmlNode node = doc.SelectSingleNode(xpath);
+			Assert.True(node != null, "missing " + xpath);
+			return node.InnerText;
+		}
+
+		// Declaration elements whose names stayed unresolved.
+		static string Unresolved(XmlDocument doc, string xpath)
+		{
+			string names = "";
+			foreach (XmlElement e in doc.SelectNodes(xpath + "[@SymbolId='?']")) names += e.Name + ":" + e.InnerText + " ";
+			return names;
+		}
+
+		const string CounterVb =
+@"Option Strict On
+Imports System.Text
+' Counts things ‘é’
+
+#Region ""Main""
+<Serializable()> Public Class Counter
+    Private total As Integer ' the sum
+    Public Property Name() As String
+        Get
+            Return ""x""
+        End Get
+        Set(ByVal value As String)
+        End Set
+    End Property
+    Public Function Add(ByVal n As Integer, Optional ByRef s As String = Nothing) As Integer
+        Return n
+    End Function
+End Class
+#End Region
+";
+
+		[Fact]
+		public void ClassWithFieldPropertyAndMethodHasTheSchemaShapeAndResolves()
+		{
+			string dir;
+			XmlDocument doc = ToSymbols(CounterVb, out dir);
+			XmlElement root = doc.DocumentElement;
+			Assert.Equal("SourceFile", root.Name);
+			Assert.Equal("19", root.GetAttribute("LineNumber"));
+			Assert.Equal("Strict On", Text(root, "OptionDirectiveCollection/OptionDirective[@LineNumber='1']/Option") + " " + Text(root, "OptionDirectiveCollection/OptionDirective/Setting"));
+			Assert.Equal("System.Text", ((XmlElement)root.SelectSingleNode("ImportsDirectiveCollection/ImportCollection[@LineNumber='2']/Import")).GetAttribute("SymbolFullName"));
+
+			XmlNode members = root.SelectSingleNode("RootNamespaceDeclaration/MemberCollection");
+			Assert.Equal("CommentLine BlankLine Directive ClassTypeDeclaration Directive", ChildNames(members));
+			Assert.Equal("Counts things ‘é’", Text(members, "CommentLine[@LineNumber='3']"));
+			Assert.Equal("\"Main\"", Text(members, "Directive[@LineNumber='5']/StartRegionDirective/Name"));
+			Assert.NotNull(members.SelectSingleNode("Directive/EndRegionDirective"));
+
+			XmlElement counter = (XmlElement)members.SelectSingleNode("ClassTypeDeclaration");
+			Assert.Equal("AttributeCollection AccessModifier Name MemberCollection", ChildNames(counter));
+			Assert.Equal("Sample.Counter", counter.GetAttribute("SymbolFullName"));
+			Assert.Equal("System.SerializableAttribute", ((XmlElement)counter.SelectSingleNode("AttributeCollection/Attribute/TypeName")).GetAttribute("SymbolFullName"));
+			Assert.Equal("VariableDeclaration PropertyDeclaration MethodDeclaration", ChildNames(counter["MemberCollection"]));
+
+			XmlElement field = counter["MemberCollection"]["VariableDeclaration"];
+			Assert.Equal("AccessModifier Declarator ClosingComment", ChildNames(field));
+			Assert.Equal("the sum", field["ClosingComment"].InnerText);
+			Assert.Equal("Sample.Counter.total", field["Declarator"].GetAttribute("SymbolFullName"));
+
+			XmlElement property = counter["MemberCollection"]["PropertyDeclaration"];
+			Assert.Equal("AccessModifier Name ParameterCollection TypeName MemberCollection", ChildNames(property));
+			Assert.Equal("GetDeclaration SetDeclaration", ChildNames(property["MemberCollection"]));
+			Assert.Equal("ParameterCollection StatementCollection", ChildNames(property.SelectSingleNode("MemberCollection/SetDeclaration")));
+			Assert.NotEqual("?", property.GetAttribute("SymbolId"));
+			Assert.NotEqual("?", ((XmlElement)property.SelectSingleNode("MemberCollection/GetDeclaration")).GetAttribute("SymbolId"));
+
+			XmlElement method = counter["MemberCollection"]["MethodDeclaration"];
+			Assert.Equal("AccessModifier Name ParameterCollection Return StatementCollection", ChildNames(method));
+			Assert.Equal("Modifier Name TypeName", ChildNames(method.SelectSingleNode("ParameterCollection/Parameter")));
+			Assert.Equal("Optional ByRef", Text(method, "ParameterCollection/Parameter[2]/Modifier[1]") + " " + Text(method, "ParameterCollection/Parameter[2]/Modifier[2]"));
+			Assert.NotNull(method.SelectSingleNode("ParameterCollection/Parameter[2]/Value"));
+			Assert.StartsWith("Sample.Counter.Add", method.GetAttribute("SymbolFullName"));
+			Assert.Equal("", Unresolved(doc, "//*[not(self::InvocationTargetExpression)]"));
+		}
+
+		const string DeclarationsVb =
+@"Namespace Shapes
+    Public Interface IShape
+        Function Area() As Double
+        Event Changed As EventHandler
+    End Interface
+    Public Delegate Function Combine(Of T)(ByVal a As T, ByVal b As T) As T
+    Public Enum Kind As Byte
+        Round = 1
+        Square
+    End Enum
+    Public Structure Point
+        Public X, Y As Integer
+        Public Shared Operator +(ByVal a As Point, ByVal b As Point) As Point
+        End Operator
+        Public Shared Operator =(ByVal a As Point, ByVal b As Point) As Boolean
+        End Operator
+        Public Shared Operator <>(ByVal a As Point, ByVal b As Point) As Boolean
+        End Operator
+    End Structure
+    Public MustInherit Class Shape
+        Implements IShape
+        Protected WithEvents Timer As System.Timers.Timer
+        Private items As New System.Collections.Generic.List(Of String)(4), grid(2, 3) As Integer
+        Public Custom Event Resized As EventHandler
+            AddHandler(ByVal value As EventHandler)
+            End AddHandler
+            RemoveHandler(ByVal value As EventHandler)
+            End RemoveHandler
+            RaiseEvent(ByVal sender As Object, ByVal e As EventArgs)
+            End RaiseEvent
+        End Event
+        Public Event Changed As EventHandler Implements IShape.Changed
+        Declare Auto Function GetTickCount Lib ""kernel32"" Alias ""GetTickCount"" () As Integer
+        Shared Sub New()
+        End Sub
+        Protected Sub New(ByVal ParamArray names() As String)
+        End Sub
+        Public MustOverride Function Area() As Double Implements IShape.Area
+        Private Sub OnTick(ByVal sender As Object, ByVal e As System.Timers.ElapsedEventArgs) Handles Timer.Elapsed, Me.Changed
+        End Sub
+    End Class
+    Module Util
+        Function Twice(ByVal n As Integer) As Integer
+        End Function
+    End Module
+End Namespace
+";
+
+		[Fact]
+		public void DeclarationsResolveAgainstTheCompiledAssembly()
+		{
+			string dir;
+			XmlDocument doc = ToSymbols(DeclarationsVb, out dir);
+			Assert.Equal("", Unresolved(doc, "//*[contains(name(), 'Declaration') or self::Declarator or self::TypeName]"));
+			XmlNode ns = doc.SelectSingleNode("//NamespaceDeclaration/MemberCollection");
+			Assert.Equal("InterfaceTypeDeclaration DelegateTypeDeclaration EnumTypeDeclaration StructTypeDeclaration ClassTypeDeclaration ModuleTypeDeclaration", ChildNames(ns));
+			Assert.Equal("Sample.Shapes.Combine`1", ((XmlElement)ns.SelectSingleNode("DelegateTypeDeclaration")).GetAttribute("SymbolFullName"));
+			Assert.Equal("T", Text(ns, "DelegateTypeDeclaration/GenericTypeCollection/GenericType"));
+			Assert.Equal("Byte", Text(ns, "EnumTypeDeclaration/SimpleType"));
+			Assert.Equal("Add Equal NotEqual", Attrs(ns, "StructTypeDeclaration//OperatorOverLoadDeclaration/Name", "Operator"));
+			Assert.Equal("Sample.Shapes.Point.op_Addition(a,b)", ((XmlElement)ns.SelectSingleNode("StructTypeDeclaration//OperatorOverLoadDeclaration")).GetAttribute("SymbolFullName"));
+			Assert.Equal("TypeName Declarator Declarator", ChildNames(ns.SelectSingleNode("StructTypeDeclaration//GroupTypeNameOverride")));
+
+			XmlNode shape = ns.SelectSingleNode("ClassTypeDeclaration/MemberCollection");
+			Assert.Equal("AccessModifier WithEvents Declarator", ChildNames(shape.SelectSingleNode("VariableDeclaration")));
+			XmlElement items = (XmlElement)shape.SelectSingleNode("VariableDeclaration/Declarator[Name='items']");
+			Assert.Equal("Name TypeName GenericTypeDeclarator ArgumentCollection", ChildNames(items));
+			Assert.True(items.GetAttribute("Create") == "true" && items.HasAttribute("ConstructorSymbolId"));
+			Assert.Equal("Name ArrayType", ChildNames(shape.SelectSingleNode("VariableDeclaration/Declarator[Name='grid']")));
+			Assert.Equal("AccessModifier Name TypeName AddHandlerDeclaration RemoveHandlerDeclaration RaiseEventDeclaration", ChildNames(shape.SelectSingleNode("CustomEventDeclaration")));
+			Assert.Equal("\"kernel32\" \"GetTickCount\" Auto", Text(shape, "ExternalMethodDeclaration/Library") + " " + Text(shape, "ExternalMethodDeclaration/Alias") + " " + Text(shape, "ExternalMethodDeclaration/Charset"));
+			Assert.Equal("Sample.Shapes.Shape..cctor() Sample.Shapes.Shape..ctor(names)", Attrs(shape, "ConstructorDeclaration", "SymbolFullName"));
+			Assert.Equal("ByVal ParamArray", Text(shape, "ConstructorDeclaration[2]//Modifier[1]") + " " + Text(shape, "ConstructorDeclaration[2]//Modifier[2]"));
+			Assert.Equal("IShape.Area", Text(shape, "MethodDeclaration[Name='Area']/ImplementsCollection/Implements/Child[1]") + "." + Text(shape, "MethodDeclaration[Name='Area']/ImplementsCollection/Implements/Child[2]"));
+			Assert.Equal("Child Child|Parent Child", ChildNames(shape.SelectSingleNode("MethodDeclaration/HandledEventCollection/HandledEvent[1]")) + "|"
+				+ ChildNames(shape.SelectSingleNode("MethodDeclaration/HandledEventCollection/HandledEvent[2]")));
+			Assert.NotNull(shape.SelectSingleNode("MethodDeclaration/HandledEventCollection/HandledEvent[2]/Parent/MeExpression"));
+		}
+
+		static string Attrs(XmlNode node, string xpath, string name)
+		{
+			string values = "";
+			foreach (XmlElement e in node.SelectNodes(xpath)) values += (values == "" ? "" : " ") + e.GetAttribute(name);
+			return values;
+		}
+
+		static string ChildNames(XmlNode node)
+		{
+			string names = "";
+			foreach (XmlNode child in node.ChildNodes) names += (names == "" ? "" : " ") + child.Name;
+			return names;
+		}
+
+		[Fact]
+		public void FileThatDoesNotParseFailsWithoutOutputAndOthersGoOn()
+		{
+			string dir = CoreTests.TempDir();
+			File.WriteAllText(Path.Combine(dir, "Bad.vb"), "Public Class Bad\n  Public Sub X(\nEnd Class\n");
+			File.WriteAllText(Path.Combine(dir, "Good.vb"), "Public Module Good\r\nEnd Module");
+			int events = 0;
+			XMLVisitor.XMLVisitorEventHandler handler = delegate (XMLVisitor.XMLVisitorEventArgs e) { if (e.name == "VBToXML") events++; };
+			XMLVisitor.XMLVisitorEvent += handler;
+			IntermediateResult result;
+			try
+			{
+				result = VBToXML.Process(new ArrayList { Path.Combine(dir, "Bad.vb"), Path.Combine(dir, "Good.vb") });
+			}
+			finally
+			{
+				XMLVisitor.XMLVisitorEvent -= handler;
+			}
+			Assert.Equal(2, events);
+			Assert.Equal(new object[] { Path.Combine(dir, "Bad.xml") }, result.GetOutputFilesByStatusOK(false).ToArray());
+			Assert.False(File.Exists(Path.Combine(dir, "Bad.xml")));
+			string good = (string)result.GetOutputFilesByStatusOK(true)[0];
+			XmlDocument doc = new XmlDocument();
+			doc.Load(good);
+			Assert.Equal("2", doc.DocumentElement.GetAttribute("LineNumber"));
+			FileResult fileResult = (FileResult)result.GetOutputFileResultsByStatusOK(true)[0];
+			Assert.Equal(2, fileResult.Statistics.LocTotal);
+		}
+	}
+}
