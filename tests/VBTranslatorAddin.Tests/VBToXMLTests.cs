@@ -201,7 +201,7 @@ End Namespace
 			XmlNode shape = ns.SelectSingleNode("ClassTypeDeclaration/MemberCollection");
 			Assert.Equal("AccessModifier WithEvents Declarator", ChildNames(shape.SelectSingleNode("VariableDeclaration")));
 			XmlElement items = (XmlElement)shape.SelectSingleNode("VariableDeclaration/Declarator[Name='items']");
-			Assert.Equal("Name TypeName GenericTypeDeclarator ArgumentCollection", ChildNames(items));
+			Assert.Equal("Name TypeName GenericList ArgumentCollection", ChildNames(items));
 			Assert.True(items.GetAttribute("Create") == "true" && items.HasAttribute("ConstructorSymbolId"));
 			Assert.Equal("Name ArrayType", ChildNames(shape.SelectSingleNode("VariableDeclaration/Declarator[Name='grid']")));
 			Assert.Equal("AccessModifier Name TypeName AddHandlerDeclaration RemoveHandlerDeclaration RaiseEventDeclaration", ChildNames(shape.SelectSingleNode("CustomEventDeclaration")));
@@ -212,6 +212,118 @@ End Namespace
 			Assert.Equal("Child Child|Parent Child", ChildNames(shape.SelectSingleNode("MethodDeclaration/HandledEventCollection/HandledEvent[1]")) + "|"
 				+ ChildNames(shape.SelectSingleNode("MethodDeclaration/HandledEventCollection/HandledEvent[2]")));
 			Assert.NotNull(shape.SelectSingleNode("MethodDeclaration/HandledEventCollection/HandledEvent[2]/Parent/MeExpression"));
+		}
+
+		const string StatementsVb =
+@"Public Class Worker
+    Public Event Done(ByVal n As Integer)
+    Private data() As Integer
+    Private total As Integer
+    Public Sub New()
+        MyBase.New()
+    End Sub
+    Public Function Run(ByVal n As Integer, ByVal items As ArrayList) As Integer
+        Dim i As Integer, s As String = ""a""""b""
+        Const Limit As Integer = 10
+        total += n : total -= 1 ' two
+        If n > Limit Then n = Limit Else n = 0
+        If n = 0 Then
+            Return 0
+        ElseIf n < 0 Then
+            n = -n
+        Else
+            n = n * 2
+        End If
+        Select Case n
+            Case 1, 2
+                n = 3
+            Case 5 To 7, Is > 100
+                Exit Select
+            Case Else
+        End Select
+        For i = 1 To n Step 2
+            Continue For
+        Next
+        For Each o As Object In items
+            Console.WriteLine(o)
+        Next
+        Do While n > 0
+            n -= 1
+        Loop
+        Do
+            Exit Do
+        Loop Until n > 5
+        While n > 0
+            Exit While
+        End While
+        Try
+            Throw New ArgumentException(""x"")
+        Catch ex As ArgumentException When n > 0
+            Throw
+        Finally
+            n = 2
+        End Try
+        With items
+            .Add(1) ' add
+        End With
+        Using w As New System.IO.StringWriter()
+            w.Write(1)
+        End Using
+        SyncLock Me
+            total = 0
+        End SyncLock
+        ReDim Preserve data(10)
+        Erase data
+        RaiseEvent Done(n)
+        AddHandler Me.Done, AddressOf OnDone
+        Call OnDone(1)
+        GoTo Skip
+Skip:
+        Return n
+    End Function
+    Private Sub OnDone(ByVal n As Integer)
+        Exit Sub
+    End Sub
+End Class
+";
+
+		[Fact]
+		public void StatementsHaveTheWrappersAndShapesTheReadersUse()
+		{
+			string dir;
+			XmlDocument doc = ToSymbols(StatementsVb, out dir);
+			Assert.Null(doc.SelectSingleNode("//InternalError"));
+			Assert.Equal("", Unresolved(doc, "//*"));
+			XmlNode run = doc.SelectSingleNode("//MethodDeclaration[Name='Run']/StatementCollection");
+			Assert.Equal("ForwardConstructor", doc.SelectSingleNode("//ConstructorDeclaration/StatementCollection/StatementLine/*").Name);
+			Assert.Equal("LocalDeclarationStatement LocalDeclarationStatement AssignmentStatement AssignmentStatement IfLineStatement IfBlockStatement SelectStatement ForStatement "
+				+ "ForEachStatement DoLoopEvaluateFirstStatement DoLoopEvaluateLastStatement WhileLoopStatement TryCatchFinallyStatement WithStatement UsingStatementBlock "
+				+ "SynchronizationStatement ReDimPreserveStatement EraseStatement RaiseEventStatement AttachDelegateStatement InvocationStatement GoToStatement Label ReturnStatement", FirstChildren(run));
+			Assert.Equal("Dim Declarator Declarator|Constant Declarator", ChildNames(run.SelectSingleNode("StatementLine[1]/*")) + "|" + ChildNames(run.SelectSingleNode("StatementLine[2]/*")));
+			Assert.Equal("AssignmentStatement ColonSeperated|AssignmentStatement ClosingComment", ChildNames(run.SelectSingleNode("StatementLine[3]")) + "|" + ChildNames(run.SelectSingleNode("StatementLine[4]")));
+			Assert.Equal("Add Subtract", Text(run, "StatementLine[3]//AssignOperator") + " " + Text(run, "StatementLine[4]//AssignOperator"));
+			Assert.Equal("Condition StatementCollection ElseLineClause", ChildNames(run.SelectSingleNode("StatementLine/IfLineStatement")));
+			Assert.Equal("Condition StatementCollection ElseIfClause ElseClause", ChildNames(run.SelectSingleNode("StatementLine/IfBlockStatement")));
+			XmlNode select = run.SelectSingleNode("StatementLine/SelectStatement");
+			Assert.Equal("Condition CaseClause CaseClause CaseElseClause", ChildNames(select));
+			Assert.Equal("CaseExpressionRange CaseExpressionCompare StatementCollection|GreaterThan", ChildNames(select.SelectSingleNode("CaseClause[2]")) + "|" + Attrs(select, ".//CaseExpressionCompare", "Operator"));
+			Assert.Equal("Counter InitialValue FinalValue IncrementValue StatementCollection", ChildNames(run.SelectSingleNode("StatementLine/ForStatement")));
+			Assert.Equal("LoopDeclarator", run.SelectSingleNode("StatementLine/ForEachStatement/LoadInto/*").Name);
+			Assert.Equal("While StatementCollection|StatementCollection Until", ChildNames(run.SelectSingleNode("StatementLine/DoLoopEvaluateFirstStatement")) + "|" + ChildNames(run.SelectSingleNode("StatementLine/DoLoopEvaluateLastStatement")));
+			Assert.Equal("Exception Condition StatementCollection", ChildNames(run.SelectSingleNode("StatementLine/TryCatchFinallyStatement/CatchClause")));
+			Assert.Equal("Prefix StatementCollection", ChildNames(run.SelectSingleNode("StatementLine/WithStatement")));
+			Assert.Equal("", run.SelectSingleNode("StatementLine/WithStatement//InvocationTargetExpression[Child='Add']/Parent").InnerXml);
+			Assert.Equal("Declarator StatementCollection", ChildNames(run.SelectSingleNode("StatementLine/UsingStatementBlock")));
+			Assert.Equal("Expression ArgumentCollection", ChildNames(run.SelectSingleNode("StatementLine/ReDimPreserveStatement/RedimClause")));
+			Assert.Equal("EventExpression EventHandler|DelegateArgumentExpression", ChildNames(run.SelectSingleNode("StatementLine/AttachDelegateStatement")) + "|" + run.SelectSingleNode("StatementLine/AttachDelegateStatement/EventHandler/*").Name);
+			Assert.Equal("Skip Skip", Text(run, "StatementLine/GoToStatement/Name") + " " + Text(run, "StatementLine/Label/Name"));
+		}
+
+		static string FirstChildren(XmlNode collection)
+		{
+			string names = "";
+			foreach (XmlNode line in collection.SelectNodes("StatementLine")) names += (names == "" ? "" : " ") + line.FirstChild.Name;
+			return names;
 		}
 
 		static string Attrs(XmlNode node, string xpath, string name)

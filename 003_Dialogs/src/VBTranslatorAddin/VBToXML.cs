@@ -673,7 +673,10 @@ namespace VBTranslatorAddin
 		private XmlElement Body(SyntaxNode start, SyntaxList<StatementSyntax> statements, SyntaxNode end)
 		{
 			XmlElement body = E("StatementCollection");
-			AddBlockStartComment(body, start);
+			if (start != null)
+			{
+				AddBlockStartComment(body, start);
+			}
 			AddStatements(body, statements, end);
 			return body;
 		}
@@ -950,6 +953,17 @@ namespace VBTranslatorAddin
 			else
 			{
 				AddVariableType(element, name, type == null ? SyntaxFactory.PredefinedType(SyntaxFactory.Token(SyntaxKind.ObjectKeyword)) : type);
+			}
+			XmlElement generics = element["GenericTypeDeclarator"];
+			if (creation != null && generics != null)
+			{
+				// As New T(Of …): the writer copies the Declarator into a CreationExpression, whose TypeName writes a sibling GenericList
+				XmlElement list = E("GenericList");
+				while (generics.HasChildNodes)
+				{
+					list.AppendChild(generics.FirstChild);
+				}
+				element.ReplaceChild(list, generics);
 			}
 			if (creation != null && creation.ArgumentList != null)
 			{
