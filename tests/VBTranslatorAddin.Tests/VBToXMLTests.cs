@@ -319,6 +319,69 @@ End Class
 			Assert.Equal("Skip Skip", Text(run, "StatementLine/GoToStatement/Name") + " " + Text(run, "StatementLine/Label/Name"));
 		}
 
+		const string ExpressionsVb =
+@"Public Class Calc
+    Private items As New Hashtable()
+    Public Property Size() As Integer
+        Get
+            Return 3
+        End Get
+        Set(ByVal value As Integer)
+        End Set
+    End Property
+    Public Function Run(ByVal x As Integer, ByVal o As Object, ByVal s As String) As Double
+        Dim l As Long = 42L, h As Integer = &HFF&, oc As Short = &O17S, f As Single = 1.5E+3F, m As Decimal = -2.5D
+        Dim c As Char = ""q""c, t As String = ""say """"hi"""""", b As Boolean = True, dt As Date = #1/2/2003 3:04:05 PM#, n As Object = Nothing
+        l = x \ 2 Mod 3 + x ^ 2 - -x * 4 / 5 & s
+        b = Not (x > 1 AndAlso x < 10) OrElse x = 5 Or x <> 4 And x <= 3 Xor x >= 2
+        b = TypeOf o Is String AndAlso o Is Nothing AndAlso o IsNot s
+        x = CInt(o) + CType(o, Integer) + DirectCast(o, Integer)
+        s = TryCast(o, String) & GetType(String).Name
+        Me.Size = items.Count + Size
+        items!key = New Integer() {1, 2}
+        Dim e As EventHandler = AddressOf OnEvent
+        Console.WriteLine(String.Format(""{0}"", arg0:=x), Integer.MaxValue)
+        Return CDbl(x)
+    End Function
+    Private Sub OnEvent(ByVal sender As Object, ByVal e As EventArgs)
+    End Sub
+End Class
+";
+
+		[Fact]
+		public void LiteralsKeepValueAndTypeAndExpressionsHaveTheirShapes()
+		{
+			string dir;
+			XmlDocument doc = ToSymbols(ExpressionsVb, out dir);
+			Assert.Null(doc.SelectSingleNode("//InternalError"));
+			Assert.Equal("", Unresolved(doc, "//*"));
+			XmlNode run = doc.SelectSingleNode("//MethodDeclaration[Name='Run']/StatementCollection");
+			string literals = "";
+			foreach (XmlElement literal in run.SelectNodes("StatementLine[position() < 3]//VariableInitializer/*"))
+			{
+				literals += literal.Name + ":" + literal.InnerText + ":" + literal.GetAttribute("SymbolFullName") + " ";
+			}
+			Assert.Equal("IntegralLiteral:42L:System.Int64 HexadecimalLiteral:FF&:System.Int64 OctalLiteral:17S:System.Int16 FloatingPointLiteral:1.5+3F:System.Single "
+				+ "FloatingPointLiteral:-2.5D:System.Decimal CharacterLiteral:'q':System.Char StringLiteral:\"say \"\"hi\"\"\":System.String BooleanLiteral:True:System.Boolean "
+				+ "DateLiteral:2003121545:System.DateTime LiteralNothing::System.Void ", literals);
+			Assert.Equal("+3 -", Text(run, "//FloatingPointLiteral/LiteralExponent") + " " + Text(run, "//FloatingPointLiteral[LiteralType='D']/LiteralSign"));
+			Assert.Equal("StringConcatenation Subtract Add Modulus IntegerDivide Exponent Divide Multiply|Xor Or OrElse AndAlso GreaterThan LessThan Equal And NotEqual LessThanOrEqual GreaterThanOrEqual",
+				Attrs(run, "StatementLine[3]//BinaryOperatorExpression", "Operator") + "|" + Attrs(run, "StatementLine[4]//BinaryOperatorExpression", "Operator"));
+			Assert.Equal("Subtract Not", Attrs(run, "StatementLine[3]//UnaryOperatorExpression", "Operator") + " " + Attrs(run, "StatementLine[4]//UnaryOperatorExpression", "Operator"));
+			Assert.Equal("Object TypeName|Object Reference|Object Reference", ChildNames(run.SelectSingleNode("//TypeOfIsExpression")) + "|"
+				+ ChildNames(run.SelectSingleNode("//IsExpression")) + "|" + ChildNames(run.SelectSingleNode("//IsNotExpression")));
+			Assert.Equal("Integer System.Int32 System.Int32 System.Int32", Text(run, "StatementLine[6]//CastExpression/TypeName") + " " + Attrs(run, "StatementLine[6]//CastExpression/TypeName", "SymbolFullName"));
+			Assert.Equal("ObjectToTryCast TypeName|TypeName", ChildNames(run.SelectSingleNode("//CastExpression[ObjectToTryCast]")) + "|" + ChildNames(run.SelectSingleNode("//GetTypeExpression")));
+			XmlElement size = (XmlElement)run.SelectSingleNode("StatementLine[8]/AssignmentStatement/AssignTo/InvocationTargetExpression");
+			Assert.Equal("Parent Child|MeExpression|Sample.Calc.Size", ChildNames(size) + "|" + size["Parent"].FirstChild.Name + "|" + size.GetAttribute("SymbolFullName"));
+			Assert.Equal("Parent StringLiteral|\"key\"|ArrayType ArrayElementInitializerCollection", ChildNames(run.SelectSingleNode("//DictionaryAccessExpression")) + "|"
+				+ Text(run, "//DictionaryAccessExpression/StringLiteral") + "|" + ChildNames(run.SelectSingleNode("StatementLine[9]//CreationExpression")));
+			Assert.Equal("InvocationTargetExpression", run.SelectSingleNode("//DelegateArgumentExpression/*").Name);
+			XmlNode call = run.SelectSingleNode("StatementLine[11]/InvocationStatement/IndexOrInvocationExpression");
+			Assert.Equal("Expression ArgumentCollection|Name Value|System.Int32.MaxValue", ChildNames(call) + "|" + ChildNames(call.SelectSingleNode(".//Argument[Name]"))
+				+ "|" + ((XmlElement)call.SelectSingleNode("ArgumentCollection/Argument[2]/Value/*")).GetAttribute("SymbolFullName"));
+		}
+
 		static string FirstChildren(XmlNode collection)
 		{
 			string names = "";

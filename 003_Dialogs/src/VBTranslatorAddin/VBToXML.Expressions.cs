@@ -145,7 +145,7 @@ namespace VBTranslatorAddin
 				case SyntaxKind.StringLiteralExpression:
 					return E("StringLiteral", ((LiteralExpressionSyntax)expression).Token.Text);
 				case SyntaxKind.CharacterLiteralExpression:
-					return E("CharacterLiteral", "'" + ((LiteralExpressionSyntax)expression).Token.ValueText + "'");
+					return E("CharacterLiteral", "'" + ((LiteralExpressionSyntax)expression).Token.Value + "'");
 				case SyntaxKind.TrueLiteralExpression:
 					return E("BooleanLiteral", "True");
 				case SyntaxKind.FalseLiteralExpression:
