@@ -330,9 +330,9 @@ End Class
         End Set
     End Property
     Public Function Run(ByVal x As Integer, ByVal o As Object, ByVal s As String) As Double
-        Dim l As Long = 42L, h As Integer = &HFF&, oc As Short = &O17S, f As Single = 1.5E+3F, m As Decimal = -2.5D
+        Dim l As Long = 42L, h As Long = &HFF&, oc As Short = &O17S, f As Single = 1.5E+3F, m As Decimal = -2.5D
         Dim c As Char = ""q""c, t As String = ""say """"hi"""""", b As Boolean = True, dt As Date = #1/2/2003 3:04:05 PM#, n As Object = Nothing
-        l = x \ 2 Mod 3 + x ^ 2 - -x * 4 / 5 & s
+        s = x \ 2 Mod 3 + x ^ 2 - -x * 4 / 5 & s
         b = Not (x > 1 AndAlso x < 10) OrElse x = 5 Or x <> 4 And x <= 3 Xor x >= 2
         b = TypeOf o Is String AndAlso o Is Nothing AndAlso o IsNot s
         x = CInt(o) + CType(o, Integer) + DirectCast(o, Integer)
@@ -345,6 +345,9 @@ End Class
     End Function
     Private Sub OnEvent(ByVal sender As Object, ByVal e As EventArgs)
     End Sub
+    Public Shared Operator ^(ByVal a As Calc, ByVal b As Calc) As Calc
+        Return a
+    End Operator
 End Class
 ";
 
