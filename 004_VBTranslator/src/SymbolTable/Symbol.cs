@@ -44,6 +44,16 @@ namespace VBTranslator
 			TypesOnly				= Class + Enum + Struct + Interface,
 			CodeBlock				= BlocksOnly,
 			Type					= TypesOnly,
+			RootNamespaceDeclaration	= Root,
+			NamespaceDeclaration	= Namespace,
+			ClassTypeDeclaration	= Class,
+			EnumTypeDeclaration		= Enum,
+			StructTypeDeclaration	= Struct,
+			InterfaceTypeDeclaration	= Interface,
+			MethodDeclaration		= Method,
+			ConstructorDeclaration	= Constructor,
+			FieldDeclaration		= Field,
+			PropertyDeclaration		= Property,
 		}
 
 		public enum Visibility

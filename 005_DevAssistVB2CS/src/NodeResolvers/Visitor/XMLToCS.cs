@@ -1512,7 +1512,7 @@ namespace VBTranslator {
 								VisitAlt(parent, "Return", "void");
 								Write(@" ");
 								Visit(child);
-								Visit(parent, "ParameterCollection");
+								VisitAlt(parent, "ParameterCollection", "()");
 								if (AddNewlineBeforeCurly) {
 									WriteLine("");
 								}
