@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -11,7 +12,7 @@ using Xunit;
 
 namespace VBTranslatorAddin.Tests
 {
-	// VB -> XML (VBToXML) -> symbols (XMLSymbolTable) as VBToCSTranslator.TranslateAllCodeFiles chains them.
+	// VB -> XML (VBToXML) -> symbols (XMLSymbolTable) -> C# (XMLToCS) as VBToCSTranslator.TranslateAllCodeFiles chains them.
 	public class VBToXMLTests
 	{
 		// Writes the VB file as the translator leaves it (Windows-1252) and converts it; returns the result.
@@ -433,6 +434,150 @@ End Class
 			Assert.Equal("2", doc.DocumentElement.GetAttribute("LineNumber"));
 			FileResult fileResult = (FileResult)result.GetOutputFileResultsByStatusOK(true)[0];
 			Assert.Equal(2, fileResult.Statistics.LocTotal);
+		}
+
+		// VB -> XML -> symbols -> C# as TranslateAllCodeFiles chains the three stages; returns the C# and the writer's result.
+		static string ToCSharp(string vb, out IntermediateResult result)
+		{
+			string dir = CoreTests.TempDir();
+			IntermediateResult xml = Convert(dir, "Code.vb", vb);
+			SymbolTree tree;
+			IntermediateResult symbols = XMLSymbolTable.Process(xml.GetOutputFilesByStatusOK(true),
+				new ProjectAssembly[] { CoreTests.Framework("mscorlib"), CoreTests.Framework("System"), Compile(dir, vb) }, new ArrayList(Imports), "Sample", out tree);
+			result = XMLToCS.Process(symbols.GetOutputFilesByStatusOK(true), new ArrayList(Imports), new Hashtable { { "IncludeSourceComments", true } }, tree, "Sample", Path.Combine(dir, "issues.htm"), "Sample");
+			return File.ReadAllText(Path.Combine(dir, "Code.cs"));
+		}
+
+		// Compiles the C# with Mono's mcs; the writer's output must be valid C#.
+		static void AssertCompiles(string cs)
+		{
+			string file = Path.Combine(CoreTests.TempDir(), "Code.cs");
+			File.WriteAllText(file, cs);
+			ProcessStartInfo start = new ProcessStartInfo("mcs", "-nologo -target:library -out:" + file + ".dll " + file);
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			using (Process mcs = Process.Start(start))
+			{
+				string messages = mcs.StandardOutput.ReadToEnd();
+				mcs.WaitForExit();
+				Assert.True(mcs.ExitCode == 0, messages + cs);
+			}
+		}
+
+		static string Squeeze(string cs)
+		{
+			return System.Text.RegularExpressions.Regex.Replace(cs, @"\s+", " ");
+		}
+
+		[Fact]
+		public void ClassTranslatesToCSharpThatCompiles()
+		{
+			IntermediateResult result;
+			string cs = ToCSharp(CounterVb.Replace("Optional ByRef s As String = Nothing", "ByRef s As String"), out result);
+			AssertCompiles(cs);
+			cs = Squeeze(cs);
+			Assert.Contains("using System.Text;", cs);
+			Assert.Contains("namespace Sample{ // Counts things ‘é’", cs);
+			Assert.Contains("#region \"Main\" [Serializable()] public class Counter {", cs);
+			Assert.Contains("private int total; // the sum", cs);
+			Assert.Contains("public string Name { get { return \"x\"; } set { } }", cs);
+			Assert.Contains("public int Add(int n, ref string s) { return n; } } #endregion", cs);
+			Assert.Equal(0, result.TransErrorCount);
+		}
+
+		const string FlowVb =
+@"Public Class Flow
+    Private total As Integer
+    Public Function Run(ByVal n As Integer, ByVal items As ArrayList) As Integer
+        Dim i As Integer
+        total = 0 : total += n
+        If n > 10 Then n = 10 Else n = n + 1
+        If n = 0 Then
+            Return 0
+        ElseIf n < 0 Then
+            n = -n
+        Else
+            n = n * 2
+        End If
+        Select Case n
+            Case 1, 2
+                n = 3
+            Case Else
+                n = 4
+        End Select
+        For i = 1 To n Step 2
+            total += i
+        Next
+        For Each o As Object In items
+            total += 1
+        Next
+        Do While n > 0
+            n -= 1
+        Loop
+        Do
+            n += 1
+        Loop Until n > 5
+        Try
+            Throw New ArgumentException(""x"")
+        Catch ex As ArgumentException
+            total = 0
+        Finally
+            total += 1
+        End Try
+        Using w As New System.IO.StringWriter()
+            w.Write(n)
+        End Using
+        SyncLock Me
+            Return total
+            total = 1
+        End SyncLock
+    End Function
+End Class
+";
+
+		[Fact]
+		public void StatementsTranslateToCSharpThatCompiles()
+		{
+			IntermediateResult result;
+			string cs = ToCSharp(FlowVb, out result);
+			AssertCompiles(cs);
+			cs = Squeeze(cs);
+			foreach (string expected in new string[] {
+				"int i = 0; total = 0; total += n; if (n > 10){ n = 10; } else { n = n + 1; }",
+				"if (n == 0) { return 0; } else if (n < 0) { n = -n; } else { n = n * 2; }",
+				"switch (n) { case 1: case 2: n = 3; break; default: n = 4; break; }",
+				"for ( i=1; i <= n; i+=2 ) { total += i; } foreach ( object o in items ) { total += 1; }",
+				"while (n > 0) { n -= 1; } do { n += 1; } while ( ! (n > 5));",
+				"try { throw new ArgumentException(\"x\"); } catch (ArgumentException ex) { total = 0; } finally { total += 1; }",
+				"using (System.IO.StringWriter w = new System.IO.StringWriter()){ w.Write(n); }",
+				"lock (this) { return total; // TRANSWARNING: Unreachable code detected and removed }" })
+			{
+				Assert.Contains(expected, cs);
+			}
+			Assert.Equal(0, result.TransErrorCount);
+		}
+
+		[Fact]
+		public void ExpressionsTranslateToCSharpThatCompiles()
+		{
+			IntermediateResult result;
+			string cs = ToCSharp(ExpressionsVb, out result);
+			AssertCompiles(cs);
+			cs = Squeeze(cs);
+			foreach (string expected in new string[] {
+				"long l = 42L; long h = 0XFFL; short oc = 0XF/* was 17 oct (15 dec) */; float f = 1.5E+3F; decimal m = -2.5M;",
+				"char c = 'q'; string t = \"say \\\"hi\\\"\"; bool b = true; DateTime dt = new DateTime( 2003, 1, 2, 15, 4, 5 ); object n = null;",
+				"b = ((!( (x > 1 && x < 10) ) || x == 5) | x != 4 & x <= 3) ^ x >= 2;",
+				"b = o is string && o == null && o != s;",
+				"x = System.Convert.ToInt32(o) + System.Convert.ToInt32(o) + System.Convert.ToInt32(o);",
+				"s = o as string + typeof(string).Name; this.Size = items.Count + Size; items[\"key\"] = new int[] { 1, 2 };",
+				"EventHandler e = new EventHandler(OnEvent);",
+				"System.Int32.MaxValue); return System.Convert.ToDouble(x);",
+				"//TRANSERROR: Exponent is not supported in c#" })
+			{
+				Assert.Contains(expected, cs);
+			}
+			Assert.Equal(2, result.TransErrorCount);
 		}
 	}
 }
