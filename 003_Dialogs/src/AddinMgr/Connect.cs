@@ -73,7 +73,7 @@ namespace VBTranslatorAddin
 		{
 			get
 			{
-				return appSecurityManager.IsProfessional();
+				return AppSecurityManager.IsProfessional();
 			}
 		}
 

@@ -1225,7 +1225,7 @@ namespace VBTranslatorAddin
                 
                 VBTranslator.SymbolTree symbolTree = null;
                 
-                IntermediateResult xmlResult2 = VBTranslator.XMLSymbolTable.Process(xmlFileArray, assemblyArray, importArray, sourceSideProjectNamespace, ref symbolTree);
+                IntermediateResult xmlResult2 = VBTranslator.XMLSymbolTable.Process(xmlFileArray, assemblyArray, importArray, sourceSideProjectNamespace, out symbolTree);
 
                 ProcessIntermediateResultErrors(xmlResult2, ".symbols.xml", "Analyzing XML");
                 intermediateFiles.AddRange(FindRealFiles(xmlResult2.GetAllOutputFiles()));
