@@ -133,9 +133,9 @@ namespace VBTranslatorAddin
 				case SyntaxKind.UnaryPlusExpression:
 					UnaryExpressionSyntax unary = (UnaryExpressionSyntax)expression;
 					XmlElement operand = Expr(unary.Operand);
-					if (!expression.IsKind(SyntaxKind.NotExpression) && unary.Operand.IsKind(SyntaxKind.NumericLiteralExpression) && operand["LiteralSign"] == null)
+					if (!expression.IsKind(SyntaxKind.NotExpression) && unary.Operand.IsKind(SyntaxKind.NumericLiteralExpression) && operand["LiteralSign"] == null && operand.Name != "IntegralLiteral")
 					{
-						// -5: the sign of the literal
+						// -2.5: the sign of the literal (an integer keeps its operator: the writer adds 1 to array bounds by LiteralValue)
 						operand.PrependChild(E("LiteralSign", unary.OperatorToken.Text));
 						return operand;
 					}

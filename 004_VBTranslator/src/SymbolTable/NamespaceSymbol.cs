@@ -120,6 +120,10 @@ namespace VBTranslator
 			if (isAlias && isAliasActive == false)
 				return false;
 
+			// The namespace that holds a generic method's type parameters is named like the method's type: the type wins.
+			if (symbol is TypeSymbol)
+				return false;
+
 			return base.IsBetterMatchThan(symbol, searchCriteria);
 		}
 
