@@ -174,10 +174,10 @@ namespace Common
 		{
 			
 			string result = path;
-			bool backSlashAtEnd = result.LastIndexOf("\\") == result.Length - 1;
-			int lastIndexOfBackSlash = result.LastIndexOf("\\", result.Length - 2);
+			bool backSlashAtEnd = result.LastIndexOf(Path.DirectorySeparatorChar) == result.Length - 1;
+			int lastIndexOfBackSlash = result.LastIndexOf(Path.DirectorySeparatorChar, result.Length - 2);
 			result = result.Substring(0, lastIndexOfBackSlash);
-			result += backSlashAtEnd?"\\":"";
+			result += backSlashAtEnd?Path.DirectorySeparatorChar.ToString():"";
 			return result;
 		}
 	}
