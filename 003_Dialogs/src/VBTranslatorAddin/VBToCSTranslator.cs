@@ -1198,7 +1198,7 @@ namespace VBTranslatorAddin
                 intermediateFiles.AddRange(FindRealFiles(xmlResult.GetAllOutputFiles()));
                 intermediateFiles.AddRange(FindRealFiles(xmlResult.GetAllTemporaryFiles()));
 
-                ArrayList xmlFileArray = getGoodXMLFiles(xmlResult.GetAllOutputFiles());
+                ArrayList xmlFileArray = getGoodXMLFiles(xmlResult.GetOutputFilesByStatusOK(true));
 
                 this.result.AddLogEntry(LevelEnum.Info, "Finished converting all VB files to XML.");
 
