@@ -527,6 +527,10 @@ End Class
         Using w As New System.IO.StringWriter()
             w.Write(n)
         End Using
+        Dim a(5) As Integer, g(,) As Integer
+        ReDim a(5)
+        ReDim Preserve a(n)
+        ReDim g(1, n)
         SyncLock Me
             Return total
             total = 1
@@ -550,6 +554,9 @@ End Class
 				"while (n > 0) { n -= 1; } do { n += 1; } while ( ! (n > 5));",
 				"try { throw new ArgumentException(\"x\"); } catch (ArgumentException ex) { total = 0; } finally { total += 1; }",
 				"using (System.IO.StringWriter w = new System.IO.StringWriter()){ w.Write(n); }",
+				"a = new int[ 6 ]; // TRANSWARNING: was ReDim Preserve - check",
+				"int[] transTemp0 = new int[ n + 1 ]; System.Array.Copy( a, transTemp0, Math.Min( a.Length, transTemp0.Length ) );",
+				"g = new int[ 2, n + 1 ];",
 				"lock (this) { return total; // TRANSWARNING: Unreachable code detected and removed }" })
 			{
 				Assert.Contains(expected, cs);

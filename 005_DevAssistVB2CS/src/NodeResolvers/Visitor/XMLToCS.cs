@@ -2410,6 +2410,16 @@ namespace VBTranslator {
 						collectionName = Error(@"set type for ReDim") + @"Object";
 						errorCounter[node, "ReDimStatement - set type"]++;
 					}
+					foreach (System.Xml.XmlNode bound in node.SelectNodes("ArgumentCollection/Argument/Value")) {
+						// upper bounds become element counts, as in CreationExpression
+						System.Xml.XmlNode literal = bound.SelectSingleNode("IntegralLiteral/LiteralValue");
+						int upper;
+						if ((null != literal) && int.TryParse(literal.InnerText, out upper)) {
+							literal.InnerText = (upper + 1).ToString();
+						} else {
+							bound.AppendChild(NewXmlElement("Verbatim", @" + 1"));
+						}
+					}
 					if ("ReDimStatement" == parent.Name) {
 						Visit(node, "Expression");
 						Write(@" = new " + TrimArrayInfoFromTypeName(collectionName));
