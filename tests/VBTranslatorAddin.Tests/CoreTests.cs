@@ -42,6 +42,10 @@ namespace VBTranslatorAddin.Tests
 			Assert.NotNull(tree.ResolveFullyQualifiedName("System.String"));
 			Assert.NotNull(tree.ResolveFullyQualifiedName("System.Xml.XmlDocument"));
 			Assert.Null(tree.ResolveFullyQualifiedName("System.NoSuchType"));
+			// A generic method keeps its declared return type; only a type parameter stands for its base type.
+			Symbol array = tree.ResolveFullyQualifiedName("System.Array");
+			Assert.Equal("System.Boolean", array.FindChild(new SearchCriteria("Exists", Symbol.SymbolType.Method, null, true)).UnderlyingType.FullName);
+			Assert.Equal("System.Object", array.FindChild(new SearchCriteria("Find", Symbol.SymbolType.Method, null, true)).UnderlyingType.FullName);
 
 			SymbolTree broken = new SymbolTree();
 			ProjectAssembly missing = new ProjectAssembly(false, false, false, "Missing", null, "/nonexistent/Missing.dll");

@@ -386,6 +386,50 @@ End Class
 				+ "|" + ((XmlElement)call.SelectSingleNode("ArgumentCollection/Argument[2]/Value/*")).GetAttribute("SymbolFullName"));
 		}
 
+		const string GenericsVb =
+@"Imports System.Collections.Generic
+Public Module Palette
+    Public Enum Color
+        Red
+    End Enum
+    Public Class Swatch
+    End Class
+End Module
+Public Class Shape
+End Class
+Public Class Polygon
+    Inherits Shape
+End Class
+Public Class Square
+    Inherits Polygon
+End Class
+Public Class Canvas(Of T)
+    Private walks As New List(Of List(Of Integer).Enumerator)
+    Public Sub Draw(ByVal shape As Shape)
+    End Sub
+    Public Sub Draw(ByVal polygon As Polygon)
+    End Sub
+    Public Function Run() As Integer
+        Draw(New Square())
+        Dim colors As List(Of Color), swatches As List(Of Swatch()), items As List(Of T())
+        Return walks.Count
+    End Function
+End Class
+";
+
+		[Fact]
+		public void OverloadsAndGenericDeclarationsResolve()
+		{
+			string dir;
+			XmlDocument doc = ToSymbols(GenericsVb, out dir);
+			// The overload whose parameter the argument converts to most closely: Square is a Polygon before it is a Shape.
+			Assert.Equal("Sample.Canvas`1.Draw(polygon)", Attrs(doc, "//InvocationStatement/IndexOrInvocationExpression", "SymbolFullName"));
+			// Type arguments the table cannot name (a module's nested types) or arrays of a type parameter still declare the locals.
+			Assert.Equal("Sample.Canvas`1.Run.colors Sample.Canvas`1.Run.swatches Sample.Canvas`1.Run.items", Attrs(doc, "//LocalDeclarationStatement/Declarator", "SymbolFullName"));
+			// A list of a generic list's enumerator loads its members.
+			Assert.EndsWith(".Count", Attrs(doc, "//ReturnStatement//InvocationTargetExpression[Child='Count']", "SymbolFullName"));
+		}
+
 		static string FirstChildren(XmlNode collection)
 		{
 			string names = "";
@@ -486,7 +530,8 @@ End Class
 		}
 
 		const string FlowVb =
-@"Public Class Flow
+@"Imports System.Collections.Generic
+Public Class Flow
     Private total As Integer
     Public Function Run(ByVal n As Integer, ByVal items As ArrayList) As Integer
         Dim i As Integer
@@ -528,6 +573,10 @@ End Class
             w.Write(n)
         End Using
         Dim a(5) As Integer, g(,) As Integer
+        Dim l As List(Of Integer) = New List(Of Integer)()
+        Dim half As Double = l(0) / 2
+        Dim pairs As Dictionary(Of String, List(Of Integer))
+        If pairs Is Nothing Then total = CInt(half)
         ReDim a(5)
         ReDim Preserve a(n)
         ReDim g(1, n)
@@ -557,6 +606,7 @@ End Class
 				"a = new int[ 6 ]; // TRANSWARNING: was ReDim Preserve - check",
 				"int[] transTemp0 = new int[ n + 1 ]; System.Array.Copy( a, transTemp0, Math.Min( a.Length, transTemp0.Length ) );",
 				"g = new int[ 2, n + 1 ];",
+				"double half = (double)l[0] / 2; Dictionary<string, List<int>> pairs = null;",
 				"lock (this) { return total; // TRANSWARNING: Unreachable code detected and removed }" })
 			{
 				Assert.Contains(expected, cs);

@@ -134,7 +134,7 @@ namespace VBTranslator
 								isBetter = false;
 							}
 
-							if (argumentType == otherParameterType)  // If Argument is an instance of OtherParameterType
+							else if (argumentType == otherParameterType)  // If Argument is an instance of OtherParameterType
 							{
 								isBetter = false;
 							}

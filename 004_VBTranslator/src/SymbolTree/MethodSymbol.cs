@@ -48,10 +48,11 @@ namespace VBTranslator
 
 					DataSymbol returnSymbol = new LocalSymbol(this, returnName, returnType, true);
 
-					if (methodInfo.IsGenericMethod)
+					if (methodInfo.IsGenericMethod && methodInfo.ReturnType.IsGenericParameter)
 					{
 						returnType = GetRoot().AddSymbol(methodInfo.ReturnType.BaseType);
 						returnSymbol = new LocalSymbol(this, returnName, returnType, true);
+						localSymbols.Add(returnSymbol);
 					}
 					else
 					{
@@ -100,6 +101,7 @@ namespace VBTranslator
 			localSymbols = methodSymbol.localSymbols;
 			blockSymbols = methodSymbol.blockSymbols;
 			returnType = methodSymbol.returnType;
+			isGenericMethod = methodSymbol.isGenericMethod;
 		}
 
 		public override MemberSymbol CloneAsVBStandardMemberAlias(Symbol parent)

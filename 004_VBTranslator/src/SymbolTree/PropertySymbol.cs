@@ -184,9 +184,12 @@ namespace VBTranslator
 		{
 			base.SetIsUsed(isUsed);
 
-			foreach(ParameterSymbol parameter in parameterSymbols)
+			if (parameterSymbols != null)
 			{
-				parameter.IsUsed = isUsed;
+				foreach(ParameterSymbol parameter in parameterSymbols)
+				{
+					parameter.IsUsed = isUsed;
+				}
 			}
 
 			SetIsUsed( getMethod, isUsed );

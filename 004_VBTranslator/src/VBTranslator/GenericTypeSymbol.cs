@@ -19,6 +19,9 @@ namespace VBTranslator{
             if (type.IsGenericTypeDefinition) {
                 this.type=GetInstatiateGenericType(type, genericParameters);
             }
+            else {
+                this.type=type;
+            }
             this.genericParameters=genericParameters;
             genericTypeName=GetNameOfGenericType(type, genericParameters);
             GetRoot().AddSymbol(this.type);
@@ -36,7 +39,7 @@ namespace VBTranslator{
             string genericTypeName="";
             if (type != null) {
                 if (type.IsGenericType) {
-                    genericTypeName=type.FullName.Substring(0,type.FullName.IndexOf('`'));
+                    genericTypeName=(type.FullName.IndexOf('`') < 0) ? type.FullName : type.FullName.Substring(0,type.FullName.IndexOf('`'));
                 }
                 else {
                     genericTypeName=type.FullName;
@@ -46,7 +49,7 @@ namespace VBTranslator{
                 genericTypeName+="<";
                 for (int i = 0; i < genericParameters.Length; i++) {
                     Type t=genericParameters[i];
-                    genericTypeName+=t.Name;
+                    if (t != null) genericTypeName+=t.Name;
                     if (i < genericParameters.Length-1) {
                         genericTypeName+=",";
                     }

@@ -57,7 +57,7 @@ namespace VBTranslator {
 				name = type.Name;
 				if (type.IsGenericType && name != null && !type.ContainsGenericParameters) {
 					isInstantiated = true;
-					name = name.Substring(0, name.IndexOf('`'))+"<";
+					name = ((name.IndexOf('`') < 0) ? name : name.Substring(0, name.IndexOf('`')))+"<";
 					Type[] genericArguments = type.GetGenericArguments();
 					for (int i = 0; i < genericArguments.Length; i++) {
 						Type t = genericArguments[i];
@@ -242,7 +242,7 @@ namespace VBTranslator {
         {
             for(Type t = typeSymbol.type; t != null; t = t.BaseType)
             {
-                if (t.AssemblyQualifiedName == this.type.AssemblyQualifiedName)
+                if (t.AssemblyQualifiedName != null && t.AssemblyQualifiedName == this.type.AssemblyQualifiedName)
                 {
                     return true;
                 }

@@ -50,7 +50,7 @@ namespace VBTranslator.NodeResolvers {
 				}
 				SearchCriteria searchCriteria = new SearchCriteria(symbolName, symbolType, ConvertArrayListToSymbolArray(parameterTypes), false);
 				Symbol symbol2 = currentScope.FindChild(searchCriteria);
-				if (node != null && symbol2 != null && node.Name == "ExternalMethodDeclaration") {
+				if (node != null && symbol2 != null && node.Name == "ExternalMethodDeclaration" && parameterCollection != null) {
 					XmlNodeList parameters = parameterCollection.SelectNodes("Parameter");
 					MethodSymbol methodSymbol = symbol2 as MethodSymbol;
 					if (parameters.Count == methodSymbol.GetAllChildren().Length - 1) {

@@ -35,6 +35,7 @@ namespace VBTranslator.NodeResolvers
 			XmlNode ID = node.SelectSingleNode("Name");
 			XmlNode typeNameNode = node.SelectSingleNode("ArrayType/TypeName|TypeName");
 			XmlNode genericParamNode = node.SelectSingleNode("GenericTypeDeclarator");	//catch code that declares a generic, e.g. IEnumerable(Of Integer)
+			GenericTypeSymbol resolvedGenericType = null;
 
 			if (ID != null && genericParamNode != null)
 			{
@@ -47,7 +48,7 @@ namespace VBTranslator.NodeResolvers
 				{
 					//add the generic typelist (System.Type[]) to the new symbol
 					System.Type[] genericParams = ResolveGenericParameters(currentScope, genericParamNode, allImports);
-					GenericTypeSymbol resolvedGenericType = new GenericTypeSymbol(currentScope, typeSymbol.DataType, genericParams);
+					resolvedGenericType = new GenericTypeSymbol(currentScope, typeSymbol.DataType, genericParams);
 				}
 
 
@@ -57,7 +58,7 @@ namespace VBTranslator.NodeResolvers
 			if (ID != null && typeNameNode != null)
 			{
 				string symbolName = ID.InnerText;
-				TypeSymbol typeSymbol = ResolveType(currentScope, typeNameNode, allImports);
+				TypeSymbol typeSymbol = (resolvedGenericType != null) ? resolvedGenericType : ResolveType(currentScope, typeNameNode, allImports);
 
 				if (typeSymbol != null)
 				{
@@ -94,7 +95,7 @@ namespace VBTranslator.NodeResolvers
 			if (genericTypeNode != null)
 			{
 				// Get all generic params
-				XmlNodeList genericNameNodes = genericTypeNode.SelectNodes("descendant::GenericType");
+				XmlNodeList genericNameNodes = genericTypeNode.SelectNodes("descendant::GenericType[not(ancestor::GenericType)]");
 				if (genericNameNodes != null)
 				{
 					genericParams = new Type[genericNameNodes.Count];
@@ -120,7 +121,7 @@ namespace VBTranslator.NodeResolvers
 								// same assembly, or any anassembly referenced..
 								XmlNode typeNameNode = genericNode.SelectSingleNode("ArrayType/TypeName|TypeName");
 								TypeSymbol typeSymbol = ResolveType(currentScope, typeNameNode, allImports);
-								genericParams[i] = typeSymbol.DataType;							
+								genericParams[i] = (typeSymbol == null) ? null : typeSymbol.DataType;							
 							}					
 						}
 						else if (genericNode.SelectNodes("ArrayType").Count > 0)
@@ -128,7 +129,8 @@ namespace VBTranslator.NodeResolvers
 							//its an array type (Type,)
 							TypeSymbol arrayTypeSymbol = ResolveType(currentScope, genericNode.SelectSingleNode("descendant::TypeName"), allImports);
 							bool typeNameResolvedToArray = true;
-							genericParams[i] = arrayTypeSymbol.CreateArrayType("[]", out typeNameResolvedToArray);
+							if (arrayTypeSymbol != null)
+								genericParams[i] = arrayTypeSymbol.CreateArrayType("[]", out typeNameResolvedToArray);
 						}
 					}
 				}

@@ -122,7 +122,7 @@ namespace VBTranslator
 			string sanitized = name;
 			if (name != null && name.Length > 0)
 			{
-				if (name.LastIndexOfAny("%&@!#$".ToCharArray(), name.Length-1) >= 0)
+				if (name.LastIndexOfAny("%&@!#$".ToCharArray(), name.Length-1, 1) >= 0)
 				{
 					sanitized = name.Substring(0, name.Length-1);
 				}

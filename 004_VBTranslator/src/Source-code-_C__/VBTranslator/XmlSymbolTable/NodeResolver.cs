@@ -318,7 +318,7 @@ namespace VBTranslator.NodeResolvers
 						else 
 						{
 							// Only search currentScope for the next name specified.
-							newChild = currentScope.FindChild(searchCriteria);
+							newChild = (child == null) ? null : currentScope.FindChild(searchCriteria);
 							if (newChild == null) child = null;
 							else
 							{
@@ -392,6 +392,7 @@ namespace VBTranslator.NodeResolvers
 		{
 			if (node != null && symbol != null)
 			{
+				UpdateSymbolUsageCount(symbol.FindSymbolById(GetSymbolId(node)), false);
 				node.Attributes.RemoveNamedItem(SYMBOL_ID_ATTRIBUTE);
 				node.Attributes.RemoveNamedItem(SYMBOL_FULL_NAME_ATTRIBUTE);
 				RemoveSymbolAttributesFromNode(node, symbol);
