@@ -29,7 +29,7 @@ namespace VBTranslator {
 					if (!caseSensitive) {
 						src = src.ToLower();
 					}
-					if ( !(hashtable.ContainsKey( src ) && hashtable[src].ToString() == mappings[index,1]) ) {
+					if ( !hashtable.ContainsKey( src ) ) {
 						hashtable.Add( src, mappings[index,1] );
 					}
 				}

@@ -174,6 +174,7 @@ namespace VBTranslator {
 				} catch (Exception e) {
 					ok = false;
 					line = line + " " + e.ToString();
+					sw.Close();
 				}
 			}
 			if (ok) {

@@ -77,7 +77,7 @@ namespace Common
 				// does not run into the statistics on the right
 				int length = 50;
 				string updatedOutputFile = outputFile;
-				if (length < updatedOutputFile.Length)
+				if (updatedOutputFile != null && length < updatedOutputFile.Length)
 				{
 					updatedOutputFile = updatedOutputFile.Substring(
 						updatedOutputFile.Length - length, length);

@@ -153,7 +153,9 @@ namespace Common
 				itw.Indent--;
 				itw.WriteLine("</File>");
 				tw.Close();
-			} catch (Exception){}
+			} catch (Exception exception){
+				AddHighLevelError("Unable to write the log file (" + xmlFile + ").", exception);
+			}
 		}
 	
 		// this dumps the information to the screen format

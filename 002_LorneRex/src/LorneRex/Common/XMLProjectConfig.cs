@@ -125,10 +125,12 @@ namespace Common
 		public static XMLProjectConfig Read(string projectConfigPath)
 		{
 			string filePath = projectConfigPath + fileName;
-			FileStream input = File.OpenRead(filePath);
-			SoapFormatter formatter = new SoapFormatter();
-			XMLProjectConfig result = (XMLProjectConfig) formatter.Deserialize(input);
-			input.Close();
+			XMLProjectConfig result;
+			using (FileStream input = File.OpenRead(filePath))
+			{
+				SoapFormatter formatter = new SoapFormatter();
+				result = (XMLProjectConfig) formatter.Deserialize(input);
+			}
 			result.currentProjectConfigPath = projectConfigPath;
 			result.currentSystemDirectory = Environment.SystemDirectory;
 			return result;
