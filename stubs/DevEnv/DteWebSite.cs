@@ -193,11 +193,10 @@ namespace DevEnv
 			return list[position - 1];
 		}
 
-		/// <summary>Copies an assembly file (or a framework assembly given by name) into Bin.</summary>
+		/// <summary>Copies an assembly file into Bin; as in Visual Studio, a bare assembly name is no file and throws.</summary>
 		public VsWebSite.AssemblyReference AddFromFile(string bstrPath)
 		{
-			bool isName = bstrPath.IndexOf('/') < 0 && bstrPath.IndexOf('\\') < 0 && !bstrPath.EndsWith(".dll", StringComparison.OrdinalIgnoreCase);
-			string file = isName ? Assemblies.Resolve(bstrPath) : Path.GetFullPath(bstrPath);
+			string file = Path.GetFullPath(bstrPath);
 			if (!File.Exists(file))
 			{
 				throw new FileNotFoundException("The assembly '" + bstrPath + "' cannot be found.", bstrPath);

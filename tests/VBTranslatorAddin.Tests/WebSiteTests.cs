@@ -33,6 +33,10 @@ namespace VBTranslatorAddin.Tests
 				File.ReadAllText(dest + "Default.aspx"));
 			Assert.Contains("defaultLanguage=\"c#\"", File.ReadAllText(dest + "web.config"));
 			Assert.Contains("public class Greeting", File.ReadAllText(dest + "App_Code/Greeting.cs"));
+			// the VB runtime, named without a file, is added to the C# site from the GAC
+			string log = File.ReadAllText(dest + "Project.log.xml");
+			Assert.Contains("Successfully added reference (Microsoft.VisualBasic).", log);
+			Assert.DoesNotContain("Unable to add reference", log);
 
 			// KeepIntermediateFiles off (the default): the VB copies and the intermediate files are gone
 			Assert.Empty(Directory.GetFiles(dest, "*.vb", SearchOption.AllDirectories));

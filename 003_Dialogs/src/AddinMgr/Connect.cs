@@ -308,6 +308,7 @@ namespace VBTranslatorAddin
 							TranslateWizard wiz = new TranslateWizard(this.applicationObject.Solution.Projects);
 							wiz.Text = Connect.WizardTitle;
 							wiz.ShowDialog();
+							wiz.Dispose();
 						}
 
 						handled = true;
@@ -337,7 +338,7 @@ namespace VBTranslatorAddin
 		{
 			try
 			{
-				EventLog eventLog = new EventLog();
+				using (EventLog eventLog = new EventLog())
 				{
 					eventLog.Source = Connect.ProductName;
 					eventLog.WriteEntry( error, EventLogEntryType.Error );

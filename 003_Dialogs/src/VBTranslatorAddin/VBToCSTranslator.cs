@@ -1039,7 +1039,7 @@ namespace VBTranslatorAddin
             try
             {
                 //Add "Microsoft.VisualBasic" assembly tag too
-                if (File.Exists(destinationItemFullPath) && destinationItemFullPath.Substring(destinationItemFullPath.LastIndexOf('\\') + 1).Equals("web.config"))
+                if (File.Exists(destinationItemFullPath) && Path.GetFileName(destinationItemFullPath).Equals("web.config", StringComparison.OrdinalIgnoreCase))
                 {
                     XmlDocument document = null;
                     using (StreamReader fileReader = new StreamReader(destinationItemFullPath))
@@ -1056,7 +1056,7 @@ namespace VBTranslatorAddin
                         {
                             XmlNodeList assemblyList = assembliesNode.SelectNodes("add");
                             //Add an assembly reference for Microsoft.VisualBasic
-                            if (assemblyList.Count > 0 && !ReferenceExists(assemblyList))
+                            if (!ReferenceExists(assemblyList))
                             {
                                 XmlElement assemblyElement = document.CreateElement("add");
                                 assemblyElement.SetAttribute("assembly", "Microsoft.VisualBasic, Version=8.0.0.0, Culture=neutral, PublicKeyToken=B03F5F7F11D50A3A");
@@ -1328,6 +1328,10 @@ namespace VBTranslatorAddin
                     //re-executing function, to remove - continue removing charcters    
 
                     xmlDoc = RemoveUnsupportedCharsFromXml(strXml);
+                }
+                else
+                {
+                    xmlDoc = null;
                 }
             }
             return xmlDoc;
@@ -1980,8 +1984,14 @@ namespace VBTranslatorAddin
                 }
                 if (!referenceAlreadyFound)
                 {
-                    references.AddFromFile(referenceName);
-                    references.AddFromGAC(referenceName);
+                    try
+                    {
+                        references.AddFromFile(referenceName);
+                    }
+                    catch (System.Exception)
+                    {
+                        references.AddFromGAC(referenceName);
+                    }
                     this.Result.AddLogEntry(LevelEnum.Info, "Successfully added reference (" + referenceName + ").");
                 }
             }

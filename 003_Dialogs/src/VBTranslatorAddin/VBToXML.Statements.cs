@@ -258,7 +258,8 @@ namespace VBTranslatorAddin
 				case SyntaxKind.OnErrorGoToLabelStatement:
 				case SyntaxKind.OnErrorGoToZeroStatement:
 				case SyntaxKind.OnErrorGoToMinusOneStatement:
-					return E("OnErrorGoToStatement", E("Name", ((OnErrorGoToStatementSyntax)statement).Label.LabelToken.Text));
+					OnErrorGoToStatementSyntax onError = (OnErrorGoToStatementSyntax)statement;
+					return E("OnErrorGoToStatement", E("Name", onError.Minus.Text + onError.Label.LabelToken.Text));
 
 				case SyntaxKind.ResumeStatement:
 				case SyntaxKind.ResumeLabelStatement:

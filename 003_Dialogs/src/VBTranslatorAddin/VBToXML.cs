@@ -693,7 +693,7 @@ namespace VBTranslatorAddin
 			{
 				if (modifier.IsKind(SyntaxKind.WideningKeyword) || modifier.IsKind(SyntaxKind.NarrowingKeyword))
 				{
-					conversion = modifier.Text;
+					conversion = SyntaxFacts.GetText(modifier.Kind());
 				}
 				else
 				{

@@ -277,6 +277,7 @@ namespace VBTranslatorAddin.Pages
 			}
 			catch( Exception exc )
 			{
+				Translator.OnProcessStatusChange -= new ProcessStatusChangeHandler( Translator_OnProcessStatusChange );
 				Cursor.Current = Cursors.Default;
 				Connect.DisplayProblemReport( exc.ToString() );
 				throw exc;
