@@ -27,7 +27,7 @@ namespace LaunchApp
                             if (ls_chmPath.StartsWith(@"file:\"))
                                 ls_chmPath = ls_chmPath.Substring(@"file:\".Length);
 
-                            Process.Start("hh", "-mapid 1000 " + ls_chmPath);
+                            Process.Start("hh", "-mapid 1000 \"" + ls_chmPath + "\"");
                             break;
                     }
                 }

@@ -44,6 +44,13 @@ namespace VBTranslatorAddin.Tests
 			string copy = CoreTests.TempDir();
 			File.Copy(Path.Combine(dir, "Launcher.exe"), Path.Combine(copy, "Launcher.exe"));
 			Assert.Contains("cannot open help file", RunLauncher(copy, "HELP"));
+
+			// installed in a folder whose path has spaces, as under Program Files: hh gets the whole path
+			string spaced = Path.Combine(CoreTests.TempDir(), "Program Files");
+			Directory.CreateDirectory(spaced);
+			File.Copy(Path.Combine(dir, "Launcher.exe"), Path.Combine(spaced, "Launcher.exe"));
+			File.Copy(Path.Combine(dir, "VBTranslatorAddin.chm"), Path.Combine(spaced, "VBTranslatorAddin.chm"));
+			Assert.Equal("hh: map id 1000 in " + Path.Combine(spaced, "VBTranslatorAddin.chm"), RunLauncher(spaced, "HELP").Trim());
 		}
 	}
 }
