@@ -473,7 +473,7 @@ End Class
 		public void ClassTranslatesToCSharpThatCompiles()
 		{
 			IntermediateResult result;
-			string cs = ToCSharp(CounterVb.Replace("Optional ByRef s As String = Nothing", "ByRef s As String"), out result);
+			string cs = ToCSharp(CounterVb.Replace("Optional ByRef s As String = Nothing", "ByRef s As String") + WatcherVb, out result);
 			AssertCompiles(cs);
 			cs = Squeeze(cs);
 			Assert.Contains("using System.Text;", cs);
@@ -482,8 +482,32 @@ End Class
 			Assert.Contains("private int total; // the sum", cs);
 			Assert.Contains("public string Name { get { return \"x\"; } set { } }", cs);
 			Assert.Contains("public int Add(int n, ref string s) { return n; } } #endregion", cs);
+			string wiring = "// events handled by OnChanged /* TRANSWARNING: check EventHandler assignment */ this.Changed += new EventHandler(OnChanged); }";
+			Assert.Contains("public Watcher() { " + wiring, cs);
+			Assert.Contains("public Watcher(int start, int offset) : this(start) { count += offset; }", cs);
+			Assert.Contains("public Watcher(int start) { count = start; " + wiring, cs);
 			Assert.Equal(0, result.TransErrorCount);
 		}
+
+		// Handles wiring goes into each constructor that does not call another.
+		const string WatcherVb =
+@"Public Class Watcher
+    Public Event Changed As EventHandler
+    Private count As Integer
+    Public Sub New()
+    End Sub
+    Public Sub New(ByVal start As Integer, ByVal offset As Integer)
+        Me.New(start)
+        count += offset
+    End Sub
+    Public Sub New(ByVal start As Integer)
+        count = start
+    End Sub
+    Private Sub OnChanged(ByVal sender As Object, ByVal e As EventArgs) Handles Me.Changed
+        count += 1
+    End Sub
+End Class
+";
 
 		const string FlowVb =
 @"Public Class Flow
@@ -536,6 +560,17 @@ End Class
             total = 1
         End SyncLock
     End Function
+    Public Function Pick(ByVal n As Integer, ByVal lists As System.Collections.Generic.List(Of System.Collections.Generic.List(Of Integer))) As Integer
+        For Each l As System.Collections.Generic.List(Of Integer) In lists
+            n += l.Count
+        Next
+        If n > 10 Then
+            n = 1
+        ElseIf True Then
+            Return 2
+        End If
+        Return n
+    End Function
 End Class
 ";
 
@@ -557,12 +592,36 @@ End Class
 				"a = new int[ 6 ]; // TRANSWARNING: was ReDim Preserve - check",
 				"int[] transTemp0 = new int[ n + 1 ]; System.Array.Copy( a, transTemp0, Math.Min( a.Length, transTemp0.Length ) );",
 				"g = new int[ 2, n + 1 ];",
-				"lock (this) { return total; // TRANSWARNING: Unreachable code detected and removed }" })
+				"lock (this) { return total; // TRANSWARNING: Unreachable code detected and removed }",
+				"foreach ( System.Collections.Generic.List<int> l in lists ) { n += l.Count; }",
+				"if (n > 10) { n = 1; } else if (true) { return 2; } return n; }" })
 			{
 				Assert.Contains(expected, cs);
 			}
 			Assert.Equal(0, result.TransErrorCount);
+
+			// A local of a structure nested in a generic class has a generic default value but no GenericTypeDeclarator.
+			cs = Squeeze(ToCSharp(NestedVb, out result));
+			StringWriter errors = new StringWriter();
+			result.DumpLogEntries(errors, LevelEnum.Error);
+			Assert.Equal("", errors.ToString());
+			Assert.Matches(@"Inner r = new [^;]*\(\); int s = n;", cs);
 		}
+
+		const string NestedVb =
+@"Public Class Outer(Of T)
+    Public Structure Inner
+        Public Value As T
+    End Structure
+End Class
+Public Class Nested
+    Public Function Pick(ByVal n As Integer) As Integer
+        Dim r As Outer(Of Integer).Inner
+        Dim s As Integer = n
+        Return s
+    End Function
+End Class
+";
 
 		[Fact]
 		public void ExpressionsTranslateToCSharpThatCompiles()

@@ -606,7 +606,7 @@ namespace VBTranslator
 			bool condResult;
 			bool isCondValid = IsConstantCondition(ifStatement["Condition"], out condResult);
 
-			bool hasAnyPathNotReturns = true;
+			bool hasAnyPathNotReturns = false;
 
 			if (isCondValid && !condResult)
 			{
@@ -646,7 +646,6 @@ namespace VBTranslator
 					{
 						if (condResult && !hasAnyPathNotReturnsElseIfClause)
 						{
-							hasAnyPathNotReturns = hasAnyPathNotReturnsElseIfClause;
 							CommentClauses(ifStatement.SelectNodes("ElseIfClause|ElseClause"), i + 1);
 
 							foundValidCondition = true;

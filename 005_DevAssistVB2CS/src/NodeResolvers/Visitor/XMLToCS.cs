@@ -872,7 +872,7 @@ namespace VBTranslator {
 										if( null != node["GenericTypeDeclarator"]) {
 											InsertGenerics(node["GenericTypeDeclarator"]);
 										}
-										if (node["GenericTypeDeclarator"].NextSibling != null
+										if (null != node["GenericTypeDeclarator"] && node["GenericTypeDeclarator"].NextSibling != null
 											&& node["GenericTypeDeclarator"].NextSibling.Name == "ArgumentCollection") {
 											Visit((System.Xml.XmlElement)node["GenericTypeDeclarator"].NextSibling);
 										} else {
@@ -1236,6 +1236,8 @@ namespace VBTranslator {
 					} else if (null != collectionElementTypeSymbol
 					        && ! collectionElementTypeSymbol.UnderlyingType.IsGeneric) {
 						temp = collectionElementTypeSymbol.Name;
+					} else {
+						temp = expression["LoopDeclarator"]["Name"].InnerText;
 					}
 					Write(collectionElementTypeName + " " + temp + @" in ");
 					Visit(node, "ReadFrom");
