@@ -561,6 +561,7 @@ End Class
         End SyncLock
     End Function
     Public Function Pick(ByVal n As Integer, ByVal lists As System.Collections.Generic.List(Of System.Collections.Generic.List(Of Integer))) As Integer
+        Dim first, last As System.Collections.Generic.List(Of Integer)
         For Each l As System.Collections.Generic.List(Of Integer) In lists
             n += l.Count
         Next
@@ -593,7 +594,7 @@ End Class
 				"int[] transTemp0 = new int[ n + 1 ]; System.Array.Copy( a, transTemp0, Math.Min( a.Length, transTemp0.Length ) );",
 				"g = new int[ 2, n + 1 ];",
 				"lock (this) { return total; // TRANSWARNING: Unreachable code detected and removed }",
-				"foreach ( System.Collections.Generic.List<int> l in lists ) { n += l.Count; }",
+				"System.Collections.Generic.List<int> first, last; foreach ( System.Collections.Generic.List<int> l in lists ) { n += l.Count; }",
 				"if (n > 10) { n = 1; } else if (true) { return 2; } return n; }" })
 			{
 				Assert.Contains(expected, cs);

@@ -836,7 +836,7 @@ namespace VBTranslator {
 					}
 
 					Touch(node, "TypeName");
-					if (false == IsVS2003 && null != node["GenericTypeDeclarator"]) {
+					if (false == IsVS2003 && null != declaration && null != node["GenericTypeDeclarator"]) {
 						InsertGenerics(node["GenericTypeDeclarator"]);
 						InsertGenericConstraints(node["GenericTypeDeclarator"]);
 					}
