@@ -133,7 +133,6 @@ namespace VBTranslator
 							{
 								isBetter = false;
 							}
-
 							else if (argumentType == otherParameterType)  // If Argument is an instance of OtherParameterType
 							{
 								isBetter = false;
