@@ -6,7 +6,7 @@ namespace Common
 	{
 		private int transErrorCount;
 		private int transWarningCount;
-		private ArrayList transIssus;
+		private ArrayList transIssues;
 
 		public int TransErrorCount
 		{
@@ -28,7 +28,7 @@ namespace Common
 		{
 			get
 			{
-				return transIssus;
+				return transIssues;
 			}
 		}
 
@@ -36,7 +36,7 @@ namespace Common
 		{
 			transWarningCount = 0;
 			transErrorCount = 0;
-			transIssus = new ArrayList();
+			transIssues = new ArrayList();
 		}
 
 
@@ -44,7 +44,7 @@ namespace Common
 		{
 			transErrorCount = errorCount;
 			transWarningCount = warningCount;
-			transIssus = transComments;
+			transIssues = transComments;
 		}
 	}
 }

@@ -129,7 +129,7 @@ namespace Common
 
 		public void DumpLogEntries(TextWriter tw, LevelEnum level)
 		{
-			DumpLogEntries(tw, level, (string)null);
+			DumpLogEntries(tw, level, null);
 		}
 
 		public void DumpLogEntries(TextWriter tw, string file)
@@ -139,7 +139,7 @@ namespace Common
 
 		public void DumpLogEntries(TextWriter tw)
 		{
-			DumpLogEntries(tw, LevelEnum.Information, (string)null);
+			DumpLogEntries(tw, LevelEnum.Information, null);
 		}
 
 		public void DumpXML(string xmlFile)

@@ -176,10 +176,10 @@ namespace Common
 		{
 			
 			string result = path;
-			bool backSlashAtEnd = result.LastIndexOf(Path.DirectorySeparatorChar) == result.Length - 1;
-			int lastIndexOfBackSlash = result.LastIndexOf(Path.DirectorySeparatorChar, result.Length - 2);
-			result = result.Substring(0, lastIndexOfBackSlash);
-			result += backSlashAtEnd?Path.DirectorySeparatorChar.ToString():"";
+			bool separatorAtEnd = result.LastIndexOf(Path.DirectorySeparatorChar) == result.Length - 1;
+			int lastSeparatorIndex = result.LastIndexOf(Path.DirectorySeparatorChar, result.Length - 2);
+			result = result.Substring(0, lastSeparatorIndex);
+			result += separatorAtEnd?Path.DirectorySeparatorChar.ToString():"";
 			return result;
 		}
 	}

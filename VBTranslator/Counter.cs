@@ -110,24 +110,24 @@ namespace VBTranslator {
 
         #region Private Methods
         // helper to dump by count or by key
-		private void DumpHelper(TextWriter tw, bool useVal) {
+		private void DumpHelper(TextWriter tw, bool sortByCount) {
 			try {
 				string[] keys		= new string[hashtable.Count];
-				int[]	 vals		= new int[hashtable.Count];
+				int[]	 counts		= new int[hashtable.Count];
 				hashtable.Keys.CopyTo(keys,0);
-				hashtable.Values.CopyTo(vals,0);
-				if (useVal) {
-					Array.Sort(vals,keys);
+				hashtable.Values.CopyTo(counts,0);
+				if (sortByCount) {
+					Array.Sort(counts,keys);
 				} else {
-					Array.Sort(keys,vals);
+					Array.Sort(keys,counts);
 				}
 				tw.WriteLine();
-				tw.WriteLine("### Histogram of "+label+" by "+(useVal ? "Count" : "Key")+" ###");
+				tw.WriteLine("### Histogram of "+label+" by "+(sortByCount ? "Count" : "Key")+" ###");
 				tw.WriteLine();
 			    tw.WriteLine("Count - Key");
 			    tw.WriteLine("-----   ---");
 				for (int index = 0; index < hashtable.Count; index++) {
-					tw.WriteLine("{0,5} - {1}",vals[index],keys[index]);
+					tw.WriteLine("{0,5} - {1}",counts[index],keys[index]);
 				}
 			} catch(Exception) {}
 		}

@@ -89,7 +89,7 @@ namespace VBTranslator {
 			if (ok) {
 				line = "Could not read input file.";
 				try {
-				    doc = LoadInPutXmlFile( inputFile );
+				    doc = LoadInputXmlFile( inputFile );
 				} catch (Exception e) {
 					line = "Could not read input file."+e.ToString();
 					ok = false;
@@ -107,7 +107,7 @@ namespace VBTranslator {
         /// </summary>
         /// <param name="fileName">Path to the XML file</param>
         /// <returns>XmlDocument object</returns>
-        private XmlDocument LoadInPutXmlFile(string fileName)
+        private XmlDocument LoadInputXmlFile(string fileName)
         {
             using (StreamReader sr = new StreamReader(fileName))
             {
@@ -302,13 +302,13 @@ namespace VBTranslator {
 		protected XmlElement NewXmlElement(string name, bool clone, params object[] children) {
 			XmlElement element = NewXmlElement( name );
 			XmlNode child;
-			foreach(object obj in children) {
-				if (obj is XmlNode) {
-					child = obj as XmlNode;
+			foreach(object item in children) {
+				if (item is XmlNode) {
+					child = item as XmlNode;
     				element.AppendChild( clone ? child.CloneNode(true) : child );
-    			} else if (obj is XmlNodeList) {
-			        foreach (XmlNode child1 in obj as XmlNodeList) {
-		    		  	element.AppendChild( clone ? child1.CloneNode(true) : child1 );
+    			} else if (item is XmlNodeList) {
+			        foreach (XmlNode listChild in item as XmlNodeList) {
+		    		  	element.AppendChild( clone ? listChild.CloneNode(true) : listChild );
 	    			}
 			    }
 			}
@@ -423,7 +423,7 @@ namespace VBTranslator {
 			} catch (Exception) {}
 		}
 
-        #region Event Sink (no current uses)
+        #region Event Sink
         /// <summary>
         /// Delegate for event handling used to display processing status for large files
         /// </summary>
