@@ -462,9 +462,9 @@ namespace VBTranslatorAddin
 
 		public static void Configure()
 		{
-			// Get a new hold from Leasing SINK every 2 Hours instead of 2 mins.
-			// The Leasing Sink will be triggered only if there's was some translation
-			// procedure running and by this time has finished the Leasing SINK
+			// Get a new hold from the lease manager every 2 Hours instead of 2 mins.
+			// The lease manager will be triggered only if there's was some translation
+			// procedure running and by this time has finished the lease manager
 			// might not get triggered by the time the VS.Net is ready to shutdown
 			System.Runtime.Remoting.Lifetime.LifetimeServices.LeaseManagerPollTime = 
 				new System.TimeSpan( 0, 2, 0, 0, 0 );

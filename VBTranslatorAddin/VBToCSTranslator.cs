@@ -522,9 +522,9 @@ namespace VBTranslatorAddin
                 {
                     templatePath = templatePath.Substring(0, templatePath.IndexOf("VC#"));
                 }
-                string exportedFileNameFull = null;
+                string newProjectPath = null;
 
-                string port = null;
+                string pathPropertyName = null;
 
                 prjProjectType projectType = GetProjectType(sourceProject);
 
@@ -533,13 +533,13 @@ namespace VBTranslatorAddin
                     if (Connect.IsVS2003)
                     {
                         templatePath += "CSharpEmptyWebProj.vsz";
-                        port = "URL";
+                        pathPropertyName = "URL";
                     }
                     else
                     {
                         Solution2 sol2 = (Solution2)solution;
                         templatePath = sol2.GetProjectTemplate(@"Emptyweb.zip", @"web/csharp");
-                        port = "OpenedURL";
+                        pathPropertyName = "OpenedURL";
                     }
 
                 }
@@ -559,7 +559,7 @@ namespace VBTranslatorAddin
                         Solution2 sol2 = (Solution2)solution;
                         templatePath = sol2.GetProjectTemplate(@"EmptyProject.zip", @"csharp");
                     }
-                    port = "LocalPath";
+                    pathPropertyName = "LocalPath";
                 }
 
                 Projects projectsList = solution.Projects;
@@ -598,10 +598,10 @@ namespace VBTranslatorAddin
                     this.destinationName = newProject.Name;
                     result.AddLogEntry(LevelEnum.Info, "The destination project name changed to '" + this.destinationName + "'");
                 }
-                exportedFileNameFull = newProject.Properties.Item(port).Value.ToString();
-                if (this.destinationPath != exportedFileNameFull)
+                newProjectPath = newProject.Properties.Item(pathPropertyName).Value.ToString();
+                if (this.destinationPath != newProjectPath)
                 {
-                    this.destinationPath = exportedFileNameFull;
+                    this.destinationPath = newProjectPath;
                     result.AddLogEntry(LevelEnum.Info, "The destination project path changed to '" + this.destinationPath + "'");
                 }
                 string finalName = DestinationName;
@@ -1105,11 +1105,11 @@ namespace VBTranslatorAddin
 
             // Have to do it this way, so that we don't remove the right quotation mark by 
             // taking it in as unicode.
-            byte[] result2 = System.Text.Encoding.GetEncoding(1252).GetBytes(fileInString);
+            byte[] ansiBytes = System.Text.Encoding.GetEncoding(1252).GetBytes(fileInString);
 
             FileStream newFileStream = new FileStream(fileToConvert, FileMode.Create);
             BinaryWriter newFileWriter = new BinaryWriter(newFileStream);
-            newFileWriter.Write(result2);
+            newFileWriter.Write(ansiBytes);
             newFileWriter.Close();
             newFileStream.Close();
         }
@@ -1161,8 +1161,8 @@ namespace VBTranslatorAddin
             ArrayList unsuccessfullyOutputFiles = intermediateResult.GetOutputFilesByStatusOK(false);
             foreach (string filePath in unsuccessfullyOutputFiles)
             {
-                int fileExtensionLength = filePath.Length - outputFileExtension.Length;
-                string originalSourceCodeFilePath = filePath.Substring(0, fileExtensionLength);
+                int lengthWithoutExtension = filePath.Length - outputFileExtension.Length;
+                string originalSourceCodeFilePath = filePath.Substring(0, lengthWithoutExtension);
                 originalSourceCodeFilePath = originalSourceCodeFilePath + ".vb";
                 string errorMessageWithUsefulInformation = "Unable to convert " + originalSourceCodeFilePath + " (" + stepDescription + ").";
                 this.result.AddHighLevelError(errorMessageWithUsefulInformation);
@@ -1225,13 +1225,13 @@ namespace VBTranslatorAddin
                 
                 VBTranslator.SymbolTree symbolTree = null;
                 
-                IntermediateResult xmlResult2 = VBTranslator.XMLSymbolTable.Process(xmlFileArray, assemblyArray, importArray, sourceSideProjectNamespace, out symbolTree);
+                IntermediateResult symbolTableResult = VBTranslator.XMLSymbolTable.Process(xmlFileArray, assemblyArray, importArray, sourceSideProjectNamespace, out symbolTree);
 
-                ProcessIntermediateResultErrors(xmlResult2, ".symbols.xml", "Analyzing XML");
-                intermediateFiles.AddRange(FindRealFiles(xmlResult2.GetAllOutputFiles()));
-                intermediateFiles.AddRange(FindRealFiles(xmlResult2.GetAllTemporaryFiles()));
+                ProcessIntermediateResultErrors(symbolTableResult, ".symbols.xml", "Analyzing XML");
+                intermediateFiles.AddRange(FindRealFiles(symbolTableResult.GetAllOutputFiles()));
+                intermediateFiles.AddRange(FindRealFiles(symbolTableResult.GetAllTemporaryFiles()));
 
-                xmlFileArray = xmlResult2.GetOutputFilesByStatusOK(true);
+                xmlFileArray = symbolTableResult.GetOutputFilesByStatusOK(true);
 
                 this.result.AddLogEntry(LevelEnum.Info, "Finished analyzing all XML files.");
 
@@ -1306,7 +1306,7 @@ namespace VBTranslatorAddin
         }
 
         //using regular expressions to remove unsupported characters, 
-        //and then re-loading document to XMLdocument to see if it is loaded or not
+        //and then re-loading document to XmlDocument to see if it is loaded or not
         protected XmlDocument RemoveUnsupportedCharsFromXml(string strXml)
         {
             XmlDocument xmlDoc = new XmlDocument();
@@ -1316,15 +1316,15 @@ namespace VBTranslatorAddin
                 xmlDoc.LoadXml(strXml);
                 return xmlDoc;
             }
-            catch (Exception Exception)
+            catch (Exception exception)
             {
                 //retrieving the error character 
-                Match Matchs = Regex.Match(Exception.Message, "hexadecimal value 0x([0-1]{1}[0-9A-F]{1}), is an invalid character");
-                if (Matchs.Success)
+                Match match = Regex.Match(exception.Message, "hexadecimal value 0x([0-1]{1}[0-9A-F]{1}), is an invalid character");
+                if (match.Success)
                 {
-                    int ConvVar = int.Parse(Matchs.Result("$1"), System.Globalization.NumberStyles.HexNumber);
+                    int invalidCharCode = int.Parse(match.Result("$1"), System.Globalization.NumberStyles.HexNumber);
                     //removing all occurencies of character found
-                    strXml = strXml.Replace(Convert.ToString((char)ConvVar), " ");
+                    strXml = strXml.Replace(Convert.ToString((char)invalidCharCode), " ");
                     //re-executing function, to remove - continue removing charcters    
 
                     xmlDoc = RemoveUnsupportedCharsFromXml(strXml);
@@ -1422,7 +1422,6 @@ namespace VBTranslatorAddin
 
         private ProjectItem AddItemToProject(string sourceProjectPartialPath, ProjectItems destinationProjectItems, string destinationProjectPartialPath, ProjectItem sourceProjectItem, out string projectItemName, VsWebSite.VSWebSite sourceWebProject, VsWebSite.VSWebSite destinationWebProject)
         {
-            string itemName = sourceProjectItem.Name;
             projectItemName = sourceProjectItem.Name;
             ProjectItem destinationProjectItem = null;
 
@@ -1502,12 +1501,12 @@ namespace VBTranslatorAddin
         private void AddFileToProject(string sourceProjectPartialPath, ProjectItems destinationProjectItems,
             string destinationProjectPartialPath, ProjectItem sourceProjectItem, out string projectItemName, out ProjectItem destinationProjectItem, bool isVSWebsiteProject)
         {
-            Property sproperty = sourceProjectItem.Properties.Item("FullPath");
+            Property sourceFullPathProperty = sourceProjectItem.Properties.Item("FullPath");
 
-            string sfstr = sproperty.Value.ToString();
+            string sourceItemFullPath = sourceFullPathProperty.Value.ToString();
             // Get just the tail portion of the path (without the drive letter)
             // Add it to the destination path
-            string sourceItemTailPath = sfstr.Substring(sourceProjectPartialPath.Length);
+            string sourceItemTailPath = sourceItemFullPath.Substring(sourceProjectPartialPath.Length);
             string destinationItemFullPath = destinationProjectPartialPath + sourceItemTailPath;
             destinationItemFullPath = ChangeVBToCSExtension(destinationItemFullPath);
             destinationItemFullPath = AdjustForAppDesignerFolder(destinationItemFullPath);
@@ -1515,9 +1514,9 @@ namespace VBTranslatorAddin
 
             // Need to handle projects that create codebehind files AND assign
             // different codefiles for output.  (i.e. WebForm1.aspx.cs and WebForm1.cs)
-            string tmpCodeBehindCopy = "";
             string codeBehindFile = "";
-            TemporallyCopyCodeBehindFile(out tmpCodeBehindCopy, out codeBehindFile, sourceProjectItem, sourceProjectPartialPath, destinationProjectPartialPath);
+            string tmpCodeBehindCopy = "";
+            TemporarilyCopyCodeBehindFile(out codeBehindFile, out tmpCodeBehindCopy, sourceProjectItem, sourceProjectPartialPath, destinationProjectPartialPath);
 
             if (File.Exists(destinationItemFullPath))
             {
@@ -1558,10 +1557,10 @@ namespace VBTranslatorAddin
                 // Need to fix the directives in the html if this file is HTML
                 FixDirectivesInHTML(sourceProjectItem, destinationProjectItem);
 
-                if (tmpCodeBehindCopy != "" && File.Exists(codeBehindFile))
+                if (codeBehindFile != "" && File.Exists(tmpCodeBehindCopy))
                 {
-                    File.Delete(tmpCodeBehindCopy);
-                    File.Move(codeBehindFile, tmpCodeBehindCopy);
+                    File.Delete(codeBehindFile);
+                    File.Move(tmpCodeBehindCopy, codeBehindFile);
                 }
             }
             else
@@ -1576,7 +1575,7 @@ namespace VBTranslatorAddin
             }
         }
 
-        private void TemporallyCopyCodeBehindFile(out string codeBehindFilePath, out string tmpCopyFilePath, 
+        private void TemporarilyCopyCodeBehindFile(out string codeBehindFilePath, out string tmpCopyFilePath, 
             ProjectItem sourceProjectItem, string sourceProjectPartialPath, string destinationProjectPartialPath)
         {
             string propertyValue = "";
@@ -1725,9 +1724,9 @@ namespace VBTranslatorAddin
             {
                 string fileText = ReadFileText(filePath);
                 int startPos = filePath.LastIndexOf('\\') + 1;
-                string filePathWithoutExtension = filePath.Substring(startPos, filePath.Length - startPos);
-                string vbPath = filePathWithoutExtension + ".vb";
-                string csPath = filePathWithoutExtension + ".cs";
+                string fileName = filePath.Substring(startPos, filePath.Length - startPos);
+                string vbPath = fileName + ".vb";
+                string csPath = fileName + ".cs";
 
                 string cbPattern = isVsWebSite ? "Codefile=\"(.+\\.vb)\"" : "Codebehind=\"(.+\\.vb)\"";
 
@@ -1740,7 +1739,7 @@ namespace VBTranslatorAddin
                     WriteFileText(filePath, fileText);
 
                 }
-                if (filePathWithoutExtension != null && !filePathWithoutExtension.Equals("Global.asax"))
+                if (fileName != null && !fileName.Equals("Global.asax"))
                 {
                     string langAttr = isVsWebSite ? "Language=\"VB\"" : "Language=\"c#\"";
                     Match langMatch = Regex.Match(fileText, langAttr, RegexOptions.IgnoreCase);
@@ -1773,9 +1772,9 @@ namespace VBTranslatorAddin
 
         private void WriteFileText(string filePath, string text)
         {
-            StreamWriter fileReader = new StreamWriter(filePath, false);
-            fileReader.Write(text);
-            fileReader.Close();
+            StreamWriter fileWriter = new StreamWriter(filePath, false);
+            fileWriter.Write(text);
+            fileWriter.Close();
         }
 
         private void FixConfigFile(string configFilePath)
@@ -2068,9 +2067,9 @@ namespace VBTranslatorAddin
                     if (sourceReference.Type == VSLangProj.prjReferenceType.prjReferenceTypeActiveX && !System.Diagnostics.Debugger.IsAttached)
                     {
 
-                        string[] result = sourceReference.Identity.Split(new char[]{'\\'});
+                        string[] identityParts = sourceReference.Identity.Split(new char[]{'\\'});
                         int culture = Int32.Parse(sourceReference.Culture);
-                        destinationReferences.AddActiveX(result[0], sourceReference.MajorVersion, sourceReference.MinorVersion, culture, result[3]);
+                        destinationReferences.AddActiveX(identityParts[0], sourceReference.MajorVersion, sourceReference.MinorVersion, culture, identityParts[3]);
                     }
 
                     else if (sourceReference.SourceProject != null)

@@ -9,7 +9,7 @@ using Microsoft.CodeAnalysis.VisualBasic.Syntax;
 namespace VBTranslatorAddin
 {
 	/// <summary>
-	/// VBToXML, part 3: expressions and literals.
+	/// VBToXML: expressions and literals.
 	/// </summary>
 	public partial class VBToXML
 	{

@@ -8,7 +8,7 @@ using Microsoft.CodeAnalysis.VisualBasic.Syntax;
 namespace VBTranslatorAddin
 {
 	/// <summary>
-	/// VBToXML, part 2: statements.
+	/// VBToXML: statements.
 	/// </summary>
 	public partial class VBToXML
 	{

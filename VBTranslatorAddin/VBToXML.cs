@@ -15,7 +15,7 @@ namespace VBTranslatorAddin
 	/// <summary>
 	/// Stage 1 of the translator: parses a VB source file (Foo.vb) and writes its syntax tree as the XML
 	/// (Foo.xml, beside it) that XMLSymbolTable and XMLToCS read. This file holds the stage itself, the file
-	/// level, comments and directives, and the declarations; statements and expressions are in the other parts.
+	/// level, comments and directives, and the declarations; statements and expressions are in VBToXML.Statements.cs and VBToXML.Expressions.cs.
 	/// </summary>
 	public partial class VBToXML : VBTranslator.XMLVisitor
 	{

@@ -189,9 +189,8 @@ namespace VBTranslatorAddin.Pages
 		{
 			try
 			{
-				int percentTotal = processStatusEventArgs.percentComplete;
 				this.progressBarEx.Value = processStatusEventArgs.percentComplete;
-				this.lblPercentComplete.Text = string.Format( "{0}% Complete", percentTotal );
+				this.lblPercentComplete.Text = string.Format( "{0}% Complete", processStatusEventArgs.percentComplete );
 
 				Label label = null;
 
