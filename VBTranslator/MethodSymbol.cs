@@ -132,15 +132,15 @@ namespace VBTranslator
 		{
 			get 
 			{ 
-				string paramTypes = "";
+				string parameterNames = "";
 				for(int priorParamIndex = 0; priorParamIndex < parameterSymbols.Count; priorParamIndex++)
 				{
 					if (priorParamIndex > 0)
-						paramTypes += ",";
+						parameterNames += ",";
 
-					paramTypes += ((ParameterSymbol)parameterSymbols[priorParamIndex]).Name;
+					parameterNames += ((ParameterSymbol)parameterSymbols[priorParamIndex]).Name;
 				}
-				return base.FullName + "(" + paramTypes + ")"; 
+				return base.FullName + "(" + parameterNames + ")"; 
 			}
 		}
 

@@ -20,18 +20,18 @@ namespace VBTranslator
 
 			dataType = root.AddSymbol(parameterInfo.ParameterType);
 			isOptional = parameterInfo.IsOptional;
-			string assemblyName = parameterInfo.ParameterType.FullName;
+			string typeName = parameterInfo.ParameterType.FullName;
 
 			if (parameterInfo.ParameterType.IsGenericParameter)
 			{
 				dataType = root.AddSymbol(parameterInfo.ParameterType.BaseType);
 				isOptional = parameterInfo.IsOptional;
-				assemblyName = parameterInfo.ParameterType.Name;
+				typeName = parameterInfo.ParameterType.Name;
 			}
 
-			if (assemblyName != null)
+			if (typeName != null)
 			{
-				isRef = !parameterInfo.IsOut && assemblyName.IndexOf("&") >= 0;
+				isRef = !parameterInfo.IsOut && typeName.IndexOf("&") >= 0;
 				isOut = parameterInfo.IsOut && !parameterInfo.IsIn;
 			}
 

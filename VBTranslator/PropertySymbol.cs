@@ -126,9 +126,7 @@ namespace VBTranslator
 
 		public override MemberSymbol CloneAsVBStandardMemberAlias(Symbol parent)
 		{
-			PropertySymbol propertySymbol = new PropertySymbol(parent, this);
-
-			return propertySymbol;
+			return new PropertySymbol(parent, this);
 		}
 
 		private void SetIsStaticFlag()

@@ -207,11 +207,11 @@ namespace VBTranslator
 					TypeSymbol typeSymbol = children[i] as TypeSymbol;
 					if (typeSymbol != null)
 					{
-						bool	exists;
+						bool	isGenericParameter;
 						
 						System.Type newArrayType = typeSymbol.CreateArrayType(
-							searchCriteria.ArrayBrackets, out exists);
-						if (!exists && newArrayType != null)
+							searchCriteria.ArrayBrackets, out isGenericParameter);
+						if (!isGenericParameter && newArrayType != null)
 						{
 							TypeSymbol newTypeSymbol = GetRoot().AddSymbol(newArrayType, false);
 							children[i] = newTypeSymbol;

@@ -26,7 +26,7 @@ namespace VBTranslator
 		/// Determine if <paramref name="assemblyFullName"/> is one of the assemblies we
 		/// are currently converting.
 		/// </summary>
-		/// <param name="assemblyFullName">AssemblyName.FormatedFullName of the assembly</param>
+		/// <param name="assemblyFullName">Assembly.FullName of the assembly</param>
 		/// <returns>Returns true if assemblyFull is a current, false otherwise</returns>
 		public bool IsCurrentAssembly(string assemblyFullName)
 		{
@@ -88,8 +88,7 @@ namespace VBTranslator
 			{
 				if (projectAssembly.IsCurrentAssembly)
 				{
-					string fullName = projectAssembly.FullName;
-					fullNameList.Add(fullName);
+					fullNameList.Add(projectAssembly.FullName);
 				}
 			}
 

@@ -126,18 +126,15 @@ namespace VBTranslator {
 
 		public Type CreateArrayType(string brackets, out bool isGenericParameter) {
 			isGenericParameter = false;
-			string elementName = "";
-			Type elementType = null;
+			string arrayTypeName = "";
 			if (type.IsGenericParameter) {
 				isGenericParameter = true;
-				elementName = type.Name + brackets;
-				elementType = type.Assembly.GetType(elementName, false, false);
-				return elementType;
+				arrayTypeName = type.Name + brackets;
+				return type.Assembly.GetType(arrayTypeName, false, false);
 			}
 			else {
-				elementName = type.FullName + brackets;
-				elementType = type.Assembly.GetType(elementName, false, false);
-				return elementType;
+				arrayTypeName = type.FullName + brackets;
+				return type.Assembly.GetType(arrayTypeName, false, false);
 			}
 
 		}
@@ -175,16 +172,16 @@ namespace VBTranslator {
                     isMatch = typeSymbol.FixedIsAssignableFrom(this);
 				}
 				if (!isMatch && typeSymbol.IsNumericType && this.IsNumericType) {
-					ArrayList arrayList = new ArrayList();
-					arrayList.Add("System.Byte");
-					arrayList.Add("System.Int16");
-					arrayList.Add("System.Int32");
-					arrayList.Add("System.Int64");
-					arrayList.Add("System.Decimal");
-					arrayList.Add("System.Single");
-					arrayList.Add("System.Double");
+					ArrayList numericTypesByWidth = new ArrayList();
+					numericTypesByWidth.Add("System.Byte");
+					numericTypesByWidth.Add("System.Int16");
+					numericTypesByWidth.Add("System.Int32");
+					numericTypesByWidth.Add("System.Int64");
+					numericTypesByWidth.Add("System.Decimal");
+					numericTypesByWidth.Add("System.Single");
+					numericTypesByWidth.Add("System.Double");
 					if (!(this.FullName == "System.Decimal" && (typeSymbol.FullName == "System.Single" || typeSymbol.FullName == "System.Double"))) {
-						if (arrayList.IndexOf(typeSymbol.FullName) > arrayList.IndexOf(this.FullName)) {
+						if (numericTypesByWidth.IndexOf(typeSymbol.FullName) > numericTypesByWidth.IndexOf(this.FullName)) {
 							isMatch = true;
 						}
 					}
@@ -397,8 +394,7 @@ namespace VBTranslator {
 			foreach (MethodInfo methodInfo in methodInfos) {
 				if (loadPrivateMembers || (!loadPrivateMembers && !methodInfo.IsPrivate)) {
 					if (!(methodInfo.Name.StartsWith("get_") || methodInfo.Name.StartsWith("set_"))) {
-						MethodSymbol ms = new MethodSymbol(this, methodInfo);
-						members.Add(ms);
+						members.Add(new MethodSymbol(this, methodInfo));
 					}
 				}
 			}

@@ -137,11 +137,11 @@ namespace VBTranslator
 		{				
 			bool success = true;
 
-			string callStack = "";
+			string logMessage = "";
 
 			try
 			{
-				callStack = "Could not process input file.";
+				logMessage = "Could not process input file.";
 
 				Symbol[] nonAliasImports = ResolveAllImports(doc, globalImports);
 
@@ -149,15 +149,15 @@ namespace VBTranslator
 
 				NodeResolver.ResolveAll(symbolTree, doc, nonAliasImports, rootNamespace, result);
 
-				callStack = "Processed";
+				logMessage = "Processed";
 			}
 			catch (Exception e)
 			{
 				success = false;
-				callStack = callStack + " " + e.ToString();
+				logMessage = logMessage + " " + e.ToString();
 			}
 			
-			result.AddLogEntry(success ? Common.LevelEnum.Message : Common.LevelEnum.Error, callStack, inputFile, 0);
+			result.AddLogEntry(success ? Common.LevelEnum.Message : Common.LevelEnum.Error, logMessage, inputFile, 0);
 
 			return success;
 		}

@@ -25,7 +25,7 @@ namespace VBTranslator.NodeResolvers
 
 			if (objectCastNode != null && objectCastNode.FirstChild != null)
 			{
-				Symbol typeSymbol = ResolveNode(currentScope, objectCastNode.FirstChild, allImports);
+				ResolveNode(currentScope, objectCastNode.FirstChild, allImports);
 			}
 
 			Symbol resolvedSymbol = null;

@@ -40,7 +40,6 @@ namespace VBTranslator.NodeResolvers
 			if (ID != null && genericParamNode != null)
 			{
 				
-				string symbolName = ID.InnerText;
 				TypeSymbol typeSymbol = ResolveType(currentScope, typeNameNode, allImports);
 
 				//type is generic, also resolve the generic parameters
@@ -128,9 +127,9 @@ namespace VBTranslator.NodeResolvers
 						{
 							//its an array type (Type,)
 							TypeSymbol arrayTypeSymbol = ResolveType(currentScope, genericNode.SelectSingleNode("descendant::TypeName"), allImports);
-							bool typeNameResolvedToArray = true;
+							bool isGenericParameter = true;
 							if (arrayTypeSymbol != null)
-								genericParams[i] = arrayTypeSymbol.CreateArrayType("[]", out typeNameResolvedToArray);
+								genericParams[i] = arrayTypeSymbol.CreateArrayType("[]", out isGenericParameter);
 						}
 					}
 				}

@@ -49,10 +49,10 @@ namespace VBTranslator.NodeResolvers {
 					}
 				}
 				SearchCriteria searchCriteria = new SearchCriteria(symbolName, symbolType, ConvertArrayListToSymbolArray(parameterTypes), false);
-				Symbol symbol2 = currentScope.FindChild(searchCriteria);
-				if (node != null && symbol2 != null && node.Name == "ExternalMethodDeclaration" && parameterCollection != null) {
+				Symbol memberSymbol = currentScope.FindChild(searchCriteria);
+				if (node != null && memberSymbol != null && node.Name == "ExternalMethodDeclaration" && parameterCollection != null) {
 					XmlNodeList parameters = parameterCollection.SelectNodes("Parameter");
-					MethodSymbol methodSymbol = symbol2 as MethodSymbol;
+					MethodSymbol methodSymbol = memberSymbol as MethodSymbol;
 					if (parameters.Count == methodSymbol.GetAllChildren().Length - 1) {
 						int index = 1;
 						Symbol[] childList = methodSymbol.GetAllChildren();
@@ -65,7 +65,7 @@ namespace VBTranslator.NodeResolvers {
 						}
 					}
 				}
-				return symbol2;
+				return memberSymbol;
 			}
 			return null;
 		}

@@ -131,7 +131,7 @@ namespace VBTranslator.NodeResolvers
 
 			bool shouldHaveResolved;
 			
-			if (symbolId == -1 && !hasMarkedAttribute )
+			if (symbolId == Symbol.UNKNOWN_SYMBOL_ID && !hasMarkedAttribute )
 			{
 				resolvedSymbol = ResolveSymbol(currentScope, node, allImports, out shouldHaveResolved, out symbolIsNewScope);
 
@@ -327,15 +327,14 @@ namespace VBTranslator.NodeResolvers
 							}
 						}
 						 
-						if (GetSymbolId(childNode) == -1) AddSymbolAttributesToNode(childNode, newChild, true);
+						if (GetSymbolId(childNode) == Symbol.UNKNOWN_SYMBOL_ID) AddSymbolAttributesToNode(childNode, newChild, true);
 					}
 				}
 			}
 
 			if (child != null)
 			{
-				TypeSymbol typeSymbol = child as TypeSymbol;
-				return typeSymbol;
+				return child as TypeSymbol;
 			}
 
 			return null;
@@ -375,7 +374,7 @@ namespace VBTranslator.NodeResolvers
 			if (node != null)
 			{
 				int symbolId = GetSymbolId(node);
-				if (symbolId != -1)
+				if (symbolId != Symbol.UNKNOWN_SYMBOL_ID)
 				{
 					symbol = symbolTree.FindSymbolById(symbolId);
 				}
@@ -427,15 +426,15 @@ namespace VBTranslator.NodeResolvers
 			}
 			else if (shouldHaveResolved)
 			{
-				AddAttribute(node, SYMBOL_ID_ATTRIBUTE, "?");
-				AddAttribute(node, SYMBOL_FULL_NAME_ATTRIBUTE, "?");
+				AddAttribute(node, SYMBOL_ID_ATTRIBUTE, Symbol.UNKNOWN_ATTRIBUTE);
+				AddAttribute(node, SYMBOL_FULL_NAME_ATTRIBUTE, Symbol.UNKNOWN_ATTRIBUTE);
 			}
 		}
 
 		protected static void RemoveSymbolAttributesFromNode(XmlNode node, Symbol symbol)
 		{
 			bool hasMarkedAttribute;
-			if (node != null && GetSymbolId(node, out hasMarkedAttribute) == -1)
+			if (node != null && GetSymbolId(node, out hasMarkedAttribute) == Symbol.UNKNOWN_SYMBOL_ID)
 			{
 				if (hasMarkedAttribute)
 				{
@@ -455,7 +454,7 @@ namespace VBTranslator.NodeResolvers
         
 		private static int GetSymbolId(XmlNode node, out bool isMarkedUnknown)
 		{
-			int symbolId = -1;
+			int symbolId = Symbol.UNKNOWN_SYMBOL_ID;
 
 			isMarkedUnknown = false;
 			
@@ -469,7 +468,7 @@ namespace VBTranslator.NodeResolvers
 
 					if (symbolIdAttribute != null)
 					{
-						if (symbolIdAttribute.Value == "?")
+						if (symbolIdAttribute.Value == Symbol.UNKNOWN_ATTRIBUTE)
 						{
 							isMarkedUnknown = true;
 						}

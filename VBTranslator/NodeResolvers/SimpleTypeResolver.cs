@@ -47,10 +47,9 @@ namespace VBTranslator.NodeResolvers
 
 		private static string MapFromVBTypeName(string name)
 		{
-			string fullName = name;
 			string mappedName = null;
 
-			switch(fullName.ToLower())
+			switch(name.ToLower())
 			{
 				case "boolean"    : mappedName = "System.Boolean"; break; 
 				case "byte"       : mappedName = "System.Byte"; break;

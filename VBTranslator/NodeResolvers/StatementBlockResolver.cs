@@ -30,10 +30,10 @@ namespace VBTranslator.NodeResolvers
 		protected static void AddBlockSymbolToParent(Symbol parent, BlockSymbol blockSymbol)
 		{
 			// Add symbol as a block symbol to parent
-			ICodeBlock icb = parent as ICodeBlock;
-			if (icb != null)
+			ICodeBlock codeBlock = parent as ICodeBlock;
+			if (codeBlock != null)
 			{
-				icb.Add(blockSymbol);
+				codeBlock.Add(blockSymbol);
 			}
 		}
 	}
