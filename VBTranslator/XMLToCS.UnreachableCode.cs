@@ -210,10 +210,10 @@ namespace VBTranslator
 				this.transWarningCount = 0;
 	
 				//need to get the fileName from outputFile ******************
-				string[] split3 = outputFile.Split('\\');
-				fileName = split3[split3.Length-1];
+				string[] pathParts = outputFile.Split('\\');
+				fileName = pathParts[pathParts.Length-1];
 
-				for (int i = 2; split3.Length>i ;i++)
+				for (int i = 2; pathParts.Length>i ;i++)
 				{
 					if (!conversionIssues.ContainsKey(fileName))
 					{
@@ -222,7 +222,7 @@ namespace VBTranslator
 					}
 					else
 					{
-						fileName = split3[split3.Length-i] + "\\" + fileName;
+						fileName = pathParts[pathParts.Length-i] + "\\" + fileName;
 					}
 				}
 
@@ -495,8 +495,8 @@ namespace VBTranslator
 					hasAnyPathNotReturns = CommentSelectStmtUnreachableCode(statement);
 					break;
 				default:
-					bool isCondValid = true;
-					bool isConditionAnyConstant = false;
+					bool conditionValue = true;
+					bool isConstant = false;
 					
 					System.Xml.XmlNode condition = statement["Condition"];
 					if (condition == null)
@@ -511,22 +511,22 @@ namespace VBTranslator
 					System.Xml.XmlNode statementCollection = statement["StatementCollection"];
 					if (condition != null)
 					{
-						isConditionAnyConstant = IsConstantCondition(condition, out isCondValid);
+						isConstant = IsConstantCondition(condition, out conditionValue);
 						//If we don't find any constant, means any variable or so, in the condition: iterate the statements anyways
-						if (isConditionAnyConstant && !isCondValid && statementCollection != null && statement.Name != "DoLoopEvaluateLastStatement")
+						if (isConstant && !conditionValue && statementCollection != null && statement.Name != "DoLoopEvaluateLastStatement")
 						{
 							CommentStatements(statementCollection.ChildNodes, 0);
 						}
 					}
 
-					bool hasAnyPathNotReturns1 = CommentUnreachableCode(statement);
+					bool bodyHasAnyPathNotReturns = CommentUnreachableCode(statement);
 
-					if (isConditionAnyConstant)
+					if (isConstant)
 					{
-						if (isCondValid)
+						if (conditionValue)
 						{
 							// Only in the Do Loop statement, the extra code after a loop is unreachable.
-							if(!hasAnyPathNotReturns1 || !HasAnyLoopExitStatement(statementCollection))
+							if(!bodyHasAnyPathNotReturns || !HasAnyLoopExitStatement(statementCollection))
 							{
 								CommentStatements(statement.ParentNode.NextSibling);
 							}	
@@ -572,43 +572,43 @@ namespace VBTranslator
 			return false;
 		}
 
-		private bool IsConstantCondition(System.Xml.XmlNode conditionNode, out bool result)
+		private bool IsConstantCondition(System.Xml.XmlNode conditionNode, out bool value)
 		{
-			bool isValid = false;
-			result = true;
+			bool isConstant = false;
+			value = true;
 
 			if (conditionNode != null && conditionNode.FirstChild != null)
 			{
 				if (conditionNode.FirstChild.Name == "BooleanLiteral")
 				{
-					result = Convert.ToBoolean(conditionNode.FirstChild.InnerText);
-					isValid = true;
+					value = Convert.ToBoolean(conditionNode.FirstChild.InnerText);
+					isConstant = true;
 				}
 				else if (conditionNode.FirstChild.Name == "UnaryOperatorExpression" 
 					&& conditionNode.FirstChild.FirstChild.Name == "BooleanLiteral"
 					&& GetOperator(conditionNode.FirstChild) == "Not")
 				{
-					result = !Convert.ToBoolean(conditionNode.FirstChild.FirstChild.InnerText);
-					isValid = true;
+					value = !Convert.ToBoolean(conditionNode.FirstChild.FirstChild.InnerText);
+					isConstant = true;
 				}
 
-				if (isValid && conditionNode.ParentNode.Name == "Until") 
+				if (isConstant && conditionNode.ParentNode.Name == "Until") 
 				{
-					result = !result;
+					value = !value;
 				}
 			}			
 
-			return isValid;
+			return isConstant;
 		}
 
 		private bool CommentIfStmtUnreachableCode(System.Xml.XmlNode ifStatement)
 		{
-			bool condResult;
-			bool isCondValid = IsConstantCondition(ifStatement["Condition"], out condResult);
+			bool conditionValue;
+			bool isConstant = IsConstantCondition(ifStatement["Condition"], out conditionValue);
 
 			bool hasAnyPathNotReturns = false;
 
-			if (isCondValid && !condResult)
+			if (isConstant && !conditionValue)
 			{
 				System.Xml.XmlNode statementCollection = ifStatement["StatementCollection"];
 				CommentStatements(statementCollection.ChildNodes, 0);
@@ -618,7 +618,7 @@ namespace VBTranslator
 				hasAnyPathNotReturns = CommentUnreachableCode(ifStatement);
 			}
 
-			if (isCondValid && condResult != false && !hasAnyPathNotReturns)
+			if (isConstant && conditionValue != false && !hasAnyPathNotReturns)
 			{
 				CommentClauses(ifStatement.SelectNodes("ElseIfClause|ElseClause"), 0);
 			}
@@ -630,9 +630,9 @@ namespace VBTranslator
 				System.Xml.XmlNodeList elseIfClauses = ifStatement.SelectNodes("ElseIfClause");
 				for (int i = 0; i < elseIfClauses.Count; i++)
 				{
-					isCondValid = IsConstantCondition(elseIfClauses[i]["Condition"], out condResult);
+					isConstant = IsConstantCondition(elseIfClauses[i]["Condition"], out conditionValue);
 
-					if (isCondValid && !condResult)
+					if (isConstant && !conditionValue)
 					{
 						System.Xml.XmlNode statementCollection = elseIfClauses[i]["StatementCollection"];
 						CommentStatements(statementCollection.ChildNodes, 0);
@@ -642,9 +642,9 @@ namespace VBTranslator
 						hasAnyPathNotReturns = true;
 					}
 
-					if (isCondValid)
+					if (isConstant)
 					{
-						if (condResult && !hasAnyPathNotReturnsElseIfClause)
+						if (conditionValue && !hasAnyPathNotReturnsElseIfClause)
 						{
 							CommentClauses(ifStatement.SelectNodes("ElseIfClause|ElseClause"), i + 1);
 

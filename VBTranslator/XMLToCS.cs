@@ -109,7 +109,7 @@ namespace VBTranslator {
 							bool IsDeclaration = ("PropertyDeclaration" == parent.Name);
 
 							PropertySymbol member = parentSymbol as PropertySymbol;
-							if ((null != member) && (!IsDeclaration) && (((MemberSymbol)member).IsDefault)) {
+							if ((null != member) && (!IsDeclaration) && (member.IsDefault)) {
 								VisitSquare(node, "Argument");
 							} else if ((null == member) || (0 < Arguments.Count)) {
 								VisitParentheses(node, "Argument");
@@ -295,58 +295,58 @@ namespace VBTranslator {
 							if (null != fromSymbol && null != toSymbol && null != fromSymbol.UnderlyingType && null != toSymbol.UnderlyingType) {
 								string fromName = fromSymbol.UnderlyingType.FullName;
 								string toName = toSymbol.UnderlyingType.FullName;
-								string cast2 = @"System.Convert.";
+								string convertMethod = @"System.Convert.";
 								switch (toName) {
 									case "System.Boolean":
-										cast2 += @"ToBoolean";
+										convertMethod += @"ToBoolean";
 										break;
 									case "System.Byte":
-										cast2 += @"ToByte";
+										convertMethod += @"ToByte";
 										break;
 									case "System.Char":
-										cast2 += @"ToChar";
+										convertMethod += @"ToChar";
 										break;
 									case "System.DateTime":
-										cast2 += @"ToDateTime";
+										convertMethod += @"ToDateTime";
 										break;
 									case "System.Decimal":
-										cast2 += @"ToDecimal";
+										convertMethod += @"ToDecimal";
 										break;
 									case "System.Double":
-										cast2 += @"ToDouble";
+										convertMethod += @"ToDouble";
 										break;
 									case "System.Int16":
-										cast2 += @"ToInt16";
+										convertMethod += @"ToInt16";
 										break;
 									case "System.Int32":
-										cast2 += @"ToInt32";
+										convertMethod += @"ToInt32";
 										break;
 									case "System.Int64":
-										cast2 += @"ToInt64";
+										convertMethod += @"ToInt64";
 										break;
 									case "System.SByte":
-										cast2 += @"ToSByte";
+										convertMethod += @"ToSByte";
 										break;
 									case "System.Single":
-										cast2 += @"ToSingle";
+										convertMethod += @"ToSingle";
 										break;
 									case "System.String":
-										cast2 += @"ToString";
+										convertMethod += @"ToString";
 										break;
 									case "System.UInt16":
-										cast2 += @"ToUInt16";
+										convertMethod += @"ToUInt16";
 										break;
 									case "System.UInt32":
-										cast2 += @"ToUInt32";
+										convertMethod += @"ToUInt32";
 										break;
 									case "System.UInt64":
-										cast2 += @"ToUInt64";
+										convertMethod += @"ToUInt64";
 										break;
 									default:
-										cast2 = "";
+										convertMethod = "";
 										break;
 								}
-								if ("" != cast2) {
+								if ("" != convertMethod) {
 									bool isConstantDefinedByConvert = false;
 									if (GetParentNode(node, "ConstantDeclaration") != null) {
 										isConstantDefinedByConvert = true;
@@ -371,7 +371,7 @@ namespace VBTranslator {
 												Write(".Parse");
 												VisitParentheses(node, "ObjectToCast");
 											} else {
-												Write(cast2);
+												Write(convertMethod);
 												VisitParentheses(node, "ObjectToCast");
 											}
 										}
@@ -506,7 +506,7 @@ namespace VBTranslator {
 									insertOnInit = false;
 								}
 							}
-							Symbol initMethod = ((Symbol)classType).FindChild(new SearchCriteria(@"InitializeComponent", Symbol.SymbolType.MethodDeclaration, (Symbol[])null, true));
+							Symbol initMethod = classType.FindChild(new SearchCriteria(@"InitializeComponent", Symbol.SymbolType.MethodDeclaration, (Symbol[])null, true));
 							if (insertOnInit && (null != initMethod)) {
 								string[] choices = new string[]{@"""" + @" Web Form Designer Generated Code "+ @"""", 
 																 @"""" + @" Web Forms Designer Generated Code " + @"""" };
@@ -661,9 +661,9 @@ namespace VBTranslator {
 					Visit(node, "../../Name");
 					VisitAlt(node, "ParameterCollection", "()");
 					Write(" ");
-					System.Xml.XmlElement bodyStatments = node.SelectSingleNode("StatementCollection/StatementLine/ForwardConstructor") as System.Xml.XmlElement;
-					if (null != bodyStatments) {
-						node.AppendChild(bodyStatments);
+					System.Xml.XmlElement forwardConstructor = node.SelectSingleNode("StatementCollection/StatementLine/ForwardConstructor") as System.Xml.XmlElement;
+					if (null != forwardConstructor) {
+						node.AppendChild(forwardConstructor);
 					}
 					Visit(node, "ForwardConstructor");
 					Indent++;
@@ -859,7 +859,7 @@ namespace VBTranslator {
 						} else if (null != symbol) {
 							if ((null != declaration && @"LocalDeclarationStatement" == declaration.Name)
 							    || (GetParentNode(node, "LocalDeclarationStatement") != null && comesFromGroupType == true)) {
-								bool resetSymbolForNode = true;
+								bool writeDefaultValue = true;
 								string dVal = GetDefaultValue(symbol);
 								if (false == IsVS2003 && dVal.EndsWith("<>()")) {
 									Symbol dType = null;
@@ -879,9 +879,9 @@ namespace VBTranslator {
 											Write("()");
 										}
 									}
-									resetSymbolForNode = false;
+									writeDefaultValue = false;
 								}
-								if (resetSymbolForNode) {
+								if (writeDefaultValue) {
 									Write(" = " + dVal);
 								}
 							}
@@ -1411,16 +1411,16 @@ namespace VBTranslator {
 					break;
 
 				case "HandledEventCollection":
-					bool blankLineMessage = (@"StatementCollection" != parent.Name);
+					bool mustRelocate = (@"StatementCollection" != parent.Name);
 					System.Xml.XmlElement nameNode = node["Name"];
 					if (null == nameNode) {
-						blankLineMessage = true;
+						mustRelocate = true;
 					}
 					Write(@"// events handled by ");
 					Visit(nameNode);
 					WriteLine("");
 
-					if (blankLineMessage) {
+					if (mustRelocate) {
 						WriteLine(Error("move EventHandler assignment(s) to appropriate scope"));
 					} else {
 						WriteLine(Warning("check EventHandler assignment"));
@@ -1428,13 +1428,13 @@ namespace VBTranslator {
 
 					foreach (System.Xml.XmlElement child in node.SelectNodes(@"HandledEvent")) {
 						Touch(child);
-						if (blankLineMessage) {
+						if (mustRelocate) {
 							errorCounter[node, "relocate HandledEvent with " + (("Parent" == child.FirstChild.Name) ? "MyBase" : "identifier")]++;
 							Write("// ");
 						}
 						System.Xml.XmlElement xmlNode = NewXmlElement("DelegateArgumentExpression", true, nameNode);
 
-						Symbol methodSymbol = GetSymbolForNode(((System.Xml.XmlElement)child));
+						Symbol methodSymbol = GetSymbolForNode(child);
 						if (null != methodSymbol) {
 							xmlNode.SetAttribute("SymbolId", methodSymbol.UnderlyingType.Id.ToString());
 							
@@ -1791,7 +1791,7 @@ namespace VBTranslator {
 									if(invokedSymbol.UnderlyingType is TypeSymbol && 1 == node.ChildNodes.Count) {
 										space = GetNamespace((TypeSymbol)invokedSymbol.UnderlyingType);
 									}
-									if(null != space && ((Symbol)space).FullName != rootNamespace && false == IsInImportList(((Symbol)space).FullName)) {
+									if(null != space && space.FullName != rootNamespace && false == IsInImportList(space.FullName)) {
 										invokedChild.InnerText = invokedSymbol.UnderlyingType.FullName;
 										swapStaticTypeName = true;
 									} else {
@@ -1839,8 +1839,8 @@ namespace VBTranslator {
 
 					MemberSymbol invokedMember = invokedSymbol as MemberSymbol; 
                     SearchCriteria defaultPropertyCriteria = new SearchCriteria(null, Symbol.SymbolType.Parameter);
-                    if ((null != invokedMember) && invokedMember.IsDefault && (Symbol.SymbolType.PropertyDeclaration == ((Symbol)invokedMember).Type) && (1 == ((Symbol)invokedMember).FindChildren(defaultPropertyCriteria).Length)
-                        && (null != invokedChild) && (invokedChild.InnerText == ((Symbol)invokedMember).Name)) {
+                    if ((null != invokedMember) && invokedMember.IsDefault && (Symbol.SymbolType.PropertyDeclaration == invokedMember.Type) && (1 == invokedMember.FindChildren(defaultPropertyCriteria).Length)
+                        && (null != invokedChild) && (invokedChild.InnerText == invokedMember.Name)) {
                         node.RemoveChild(invokedChild);
                     }
 
@@ -1878,12 +1878,12 @@ namespace VBTranslator {
 					} else {
 						VisitFull(null, node, "Parent|Child", ".", null, null);
 					}
-					bool netParameters = false;
+					bool isIndexed = false;
 					if (@"IndexOrInvocationExpression" == parent.ParentNode.Name && null != parent.ParentNode.Attributes["Index"]) {
-						netParameters = true;
+						isIndexed = true;
 					}
 					if (null != symbolForNode 
-					    && (@"IndexOrInvocationExpression" != parent.ParentNode.Name || netParameters)
+					    && (@"IndexOrInvocationExpression" != parent.ParentNode.Name || isIndexed)
 					    && ("DelegateArgumentExpression" != parent.Name)) {
 						bool isMethod = (0 < ((((int)symbolForNode.Type) & ((int)Symbol.SymbolType.ConstructorDeclaration)) | (((int)symbolForNode.Type) & ((int)Symbol.SymbolType.MethodDeclaration))));
 						if (isMethod) {
@@ -1996,7 +1996,7 @@ namespace VBTranslator {
 							// for Implemented Methods
 							&& 1 > node.SelectNodes("ImplementsCollection").Count
 							// for P/Invoke
-							&& false == IsPinVokeMethod(node)
+							&& false == IsPInvokeMethod(node)
 							) {
 							System.Xml.XmlElement MethodName = (System.Xml.XmlElement)node["Name"];
 							WriteLine(@"// " + DeadLabel + @": Private Method " + MethodName.InnerText);
@@ -2034,7 +2034,7 @@ namespace VBTranslator {
 							VisitAlt(node, "AccessModifier", accessLookup["Public", ""]);
 						}
 						Visit(node, "OtherModifier");
-						if (IsPinVokeMethod(node)) {
+						if (IsPInvokeMethod(node)) {
 							if(HaveModifier(node, "shared")) {
 								Write("static ");
 							}
@@ -2052,7 +2052,7 @@ namespace VBTranslator {
 						VisitAlt(node, "ParameterCollection", "()");
 						InsertGenericConstraints(node);
 					}
-					if (IsPinVokeMethod(node)) {
+					if (IsPInvokeMethod(node)) {
 						Write(";");
 					} else {
 						if (Touch(node, "StatementCollection")) {
@@ -2172,8 +2172,7 @@ namespace VBTranslator {
 
 				case "OpeningComment":
 					if (true == IncludeSourceComments) {
-						string comment = node.InnerText;
-						Write("// " + comment);
+						Write("// " + node.InnerText);
 						WriteLine("");
 					}
 					break;
@@ -2312,12 +2311,12 @@ namespace VBTranslator {
 						WriteLine("");
 					}
 					
-					int defaultPropertyCount = 0;
+					int parameterCount = 0;
 					Symbol declarationSymbol = GetSymbolForNode(node);
 					if(null != declarationSymbol) {
-						defaultPropertyCount = declarationSymbol.FindChildren(new SearchCriteria(null, Symbol.SymbolType.Parameter)).Length;
+						parameterCount = declarationSymbol.FindChildren(new SearchCriteria(null, Symbol.SymbolType.Parameter)).Length;
 					}
-					if(false == Touch(node, "OtherModifier[.=\"Default\"]") && 0 < defaultPropertyCount) {
+					if(false == Touch(node, "OtherModifier[.=\"Default\"]") && 0 < parameterCount) {
 						Write(Error(@"non-default property converted to indexer"));
 						errorCounter[node, "default"]++;
 					}
@@ -2940,7 +2939,7 @@ namespace VBTranslator {
 			} catch (System.Exception ex) {
 				if (null != this.result) {
 					string message = " Visit Method Error ( XML To C# ) \r\n" + ex.Message + "\r\n" + ex.StackTrace;
-					((Common.Result)this.result).AddLogEntry(Common.LevelEnum.Error, message);
+					this.result.AddLogEntry(Common.LevelEnum.Error, message);
 				}
 			}
 			return result;
